@@ -1,0 +1,14 @@
+namespace TeachBoardEditor.ViewModel
+{
+    /// <summary>
+    /// Media playback state.
+    /// </summary>
+    public enum PlayState
+    {
+        None,
+        Playing,
+        Pause,
+        Stop,
+        End
+    }
+}

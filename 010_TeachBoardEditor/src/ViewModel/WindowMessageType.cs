@@ -1,0 +1,18 @@
+namespace TeachBoardEditor.ViewModel
+{
+    /// <summary>
+    /// Window message kinds.
+    /// </summary>
+    public enum WindowMessageType
+    {
+        Fix,
+        Chapter
+    }
+
+    public enum VoidMessageType
+    {
+        Close,
+        PositiveClose,
+        NegativeClose
+    }
+}
