@@ -372,9 +372,9 @@ namespace TB3_Class
 
 
         /// <summary>
-        /// Removes records between the first one past start and the first one past end. end 0 means
-        /// to the end of the list. Afterwards the stopwatch is reset and the last kept time carries
-        /// over through stackTimer.
+        /// Removes records between the first one past start and the first one past end. end 0 removes
+        /// every record after start and carries start over through stackTimer; otherwise the last
+        /// kept time carries over. Afterwards the stopwatch is reset.
         /// </summary>
         public bool EraseDrawDataRange(long start, long end = 0)
         {
@@ -386,6 +386,16 @@ namespace TB3_Class
 
             // end 0 is a sentinel for "to the end", so it bypasses the ordering check.
             if (start > end && end != 0) return false;
+
+            // To the end: every record after start goes and the timeline resumes exactly at start,
+            // where the caller cuts the sound.
+            if (end == 0)
+            {
+                drawDataList.RemoveAll(d => d.elapsedTimeMilli > start);
+                stackTimer = start;
+                drawDataRecordTimerProperty.Reset();
+                return true;
+            }
 
             int startIndex = 0;
             int endIndex = 0;
@@ -454,9 +464,9 @@ namespace TB3_Class
 
                     if (drawData.allClear)
                     {
-                        // A full clear is saved with drag-and-click count 2 whatever the shape is,
-                        // which DrawFlagSearch maps to a fixed clear command for erasers.
-                        command = DrawFlagSearch(drawData.shapeTypeSelectIndex, 0, 0, 0, 2);
+                        // A full clear is saved as the fixed clear command whatever the last tool
+                        // was; DrawFlagSearch only returns it for the erasers.
+                        command = drawFlagTable[11, 0, 0, 0, 2];
                     }
                     else if (drawData.shapeTypeSelectIndex == 8)//消しゴム
                     {

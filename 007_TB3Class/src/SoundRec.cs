@@ -48,7 +48,16 @@ namespace TB3_Class
         {
             set
             {
+                // The handler follows the slider, so only the slider given last changes the volume.
+                if (volumeSliderProperty != null)
+                {
+                    volumeSliderProperty.ValueChanged -= VolumeSlider_ValueChanged;
+                }
                 volumeSliderProperty = value;
+                if (volumeSliderProperty != null)
+                {
+                    volumeSliderProperty.ValueChanged += VolumeSlider_ValueChanged;
+                }
             }
         }
 
@@ -220,7 +229,9 @@ namespace TB3_Class
         private void waveCapture_RecordingStopped(object sender, StoppedEventArgs e)
         {
             //録音保存状態なら一時保存ファイルを開放
-            if (saveModeFlag)
+            // An open writer is released too when Rec(false) has switched the recording to
+            // monitoring only, so the next Rec(true) starts a new file.
+            if (saveModeFlag || waveFileWriter != null)
             {
                 // Cleared here so a late DataAvailable callback no longer writes to the file, and
                 // the writer is released only when this session opened one.

@@ -8,6 +8,8 @@ using System.Text;
 using System.Collections.ObjectModel;
 
 using TB3_Class;
+// The drawing replay (TeachBoardDrawReproducer_DWB) takes the TeachBoard library's PenMoveData.
+using PenMoveData = TeachBoard.Data.PenMoveData;
 
 namespace TB3_System.LORSARIX
 {

@@ -9,6 +9,8 @@ namespace TB3_System.ViewModels
     using System.Windows.Media.Imaging;
 
     using TB3_Class;
+    using TeachBoard.Common.Drawing;
+    using TeachBoard.Decode;
 
     /// <summary>
     /// View model for one saved drawing block, built once from a TBOBlockReader and holding frozen
@@ -126,7 +128,7 @@ namespace TB3_System.ViewModels
 
             try
             {
-                using (var repro = new TB_Reproducer(blkreader.GetDrawingResource().ToArray(), blkSize))
+                using (var repro = new TeachBoardDrawReproducer_DWB(blkreader.GetDrawingResource().ToArray(), blkSize))
                 {
                     var d = new DrawableBitmap(blkSize.Width, blkSize.Height, 96, false);
                     var c = new DrawableBitmap(blkSize.Width, blkSize.Height, 96, false);
