@@ -31,6 +31,11 @@ namespace TB3_Class
             Drawing = 1,
             Up = 2,
             Cancel = 3,
+            // 呼び出し側（TB3_System）の名前: 押す = Down, 動かす = Drawing, 離す = Up
+            Start = Down,
+            StartPoint = Down,
+            Drag = Drawing,
+            StopPoint = Up,
         }
 
         public struct DrawData
@@ -254,9 +259,9 @@ namespace TB3_Class
             tbPen = new TB_Pen();
             tbPen.penDataVersion = this.penDataVersionProperty;
             tbPen.Initialize();
-            tbPen.PenSizeTableSetting();
+            tbPen.PenSizeTableSetting(0, null);       // 0 = 組み込みの表
             tbPen.PenSizeChange(recCanvas, 0, 2);
-            tbPen.PenColorPaletteSetting();
+            tbPen.PenColorPaletteSetting(0, null);    // 0 = 組み込みのパレット
             tbPen.CursorAndPenColorChange(recCanvas, 0, 2, 2, 0, true);
 
             // Pressure is ignored so recorded strokes have uniform width.

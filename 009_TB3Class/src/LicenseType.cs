@@ -5,6 +5,7 @@ namespace TB3_Class
     /// </summary>
     public enum LicenseType
     {
-        Product, Trial,  
+        // NONE comes first, so a LicenseFactors whose type was never set reads as no licence.
+        NONE, Product, Trial,  
     }
 }
