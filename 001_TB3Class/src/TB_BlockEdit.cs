@@ -1058,8 +1058,14 @@ Int16[] sdst;
             {
                 // トレースログ出力
                 Console.WriteLine(e);
-                // The writer is still open here when this runs, because the finally block closes
-                // it only afterwards.
+                // The writer is closed before the output is deleted, because an open file cannot
+                // be deleted; the finally block then finds it null.
+                if (waveFileWriter != null)
+                {
+                    waveFileWriter.Close();
+                    waveFileWriter.Dispose();
+                    waveFileWriter = null;
+                }
                 File.Delete(outputFile);
                 return false;
             }
@@ -1087,10 +1093,11 @@ Int16[] sdst;
                     return true;    // 実行しない
                 }
 
-                // Bytes per millisecond, by integer division. Example: 88200 bytes/s gives 88.
-                int BYTES_PER_SECOND = waveFileReader.WaveFormat.AverageBytesPerSecond / 1000;
+                // Bytes per second. The offset is time(ms) * bytes/s / 1000, so no fraction of a byte
+                // per millisecond is lost. Example: 50000 ms at 88200 bytes/s gives 4410000 bytes.
+                int BYTES_PER_SECOND = waveFileReader.WaveFormat.AverageBytesPerSecond;
 
-                int FRONT_POSITION = side ? 0 : (int)(time) * BYTES_PER_SECOND;
+                int FRONT_POSITION = side ? 0 : (int)((long)(time) * BYTES_PER_SECOND / 1000);
                 // The offset is rounded down to a whole sample block, so the cut never splits a
                 // sample or a channel pair.
                 FRONT_POSITION -= FRONT_POSITION % waveFileReader.WaveFormat.BlockAlign;
@@ -1098,7 +1105,7 @@ Int16[] sdst;
                 int BACK_POSITION;
                 if (side)
                 {
-                    BACK_POSITION = (int)(time) * BYTES_PER_SECOND;
+                    BACK_POSITION = (int)((long)(time) * BYTES_PER_SECOND / 1000);
                     BACK_POSITION -= BACK_POSITION % waveFileReader.WaveFormat.BlockAlign;
                 }
                 else
@@ -1128,8 +1135,8 @@ Int16[] sdst;
             reader.Position = startPosition;
             byte[] BUFFER = new byte[1024]; // バッファー
 
-            // If a Read returns 0 before endPosition, the position stops moving and this loop does
-            // not end.
+            // If a Read returns 0 before endPosition (the end lies past the data), the loop stops
+            // there.
             while (reader.Position < endPosition)
             {
                 int BYTES_REMAINING = (int)(endPosition - reader.Position);
@@ -1142,6 +1149,10 @@ Int16[] sdst;
                     if (BYTES_READ > 0)
                     {
                         writer.Write(BUFFER, 0, BYTES_READ);
+                    }
+                    else
+                    {
+                        break;
                     }
                 }
             }

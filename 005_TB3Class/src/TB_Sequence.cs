@@ -37,7 +37,8 @@ namespace TB3_Class
         {
             // FileMode.Create replaces any existing file of that name.
             using (System.IO.FileStream fileStreamWriter = new System.IO.FileStream(fileName,FileMode.Create, FileAccess.Write, FileShare.Write))
-            using (System.IO.StreamWriter streamWriter = new System.IO.StreamWriter(fileStreamWriter))
+            // Shift-JIS, as TB_Decode writes the file.
+            using (System.IO.StreamWriter streamWriter = new System.IO.StreamWriter(fileStreamWriter, System.Text.Encoding.GetEncoding("shift_jis")))
             {
                 //Write 다음 EndOfFile을 쓰자.
                 try
@@ -85,7 +86,8 @@ namespace TB3_Class
             if (File.Exists(fileName))
             {
                 using (System.IO.FileStream fileStreamReader = new System.IO.FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
-                using (System.IO.StreamReader streamReader = new System.IO.StreamReader(fileStreamReader))
+                // Shift-JIS, as TB_Decode writes the file.
+                using (System.IO.StreamReader streamReader = new System.IO.StreamReader(fileStreamReader, System.Text.Encoding.GetEncoding("shift_jis")))
                 {
                     try
                     {

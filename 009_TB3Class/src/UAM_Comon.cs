@@ -3,32 +3,55 @@ using System;
 namespace TB3_Class
 {
     /// <summary>
-    /// Fixed licensing settings. The class is abstract and internal, so it is only reached through
-    /// its static members within this assembly.
+    /// Licensing settings, fixed except the server address, which the TB_LICENSE_SERVER environment
+    /// variable can set. The class is abstract and internal, so it is only reached through its
+    /// static members within this assembly.
     /// </summary>
     abstract class UAM_Comon
     {
         #region <コモンメンバ>
 
         /// <summary>
-        /// サーバアドレス
+        /// サーバアドレスの設定（環境変数。ベースURL、未設定なら URL_SERVER_DEFAULT）
         /// </summary>
-        public static readonly String URL_SERVER = "http://license-server.example/";
+        public static readonly String URL_SERVER_SETTING = "TB_LICENSE_SERVER";
+
+        /// <summary>
+        /// サーバアドレス（既定）
+        /// </summary>
+        public static readonly String URL_SERVER_DEFAULT = "http://license-server.example/";
+
+        /// <summary>
+        /// サーバアドレス（呼ばれるたびに設定を読む）
+        /// </summary>
+        public static String URL_SERVER
+        {
+            get
+            {
+                String url = Environment.GetEnvironmentVariable(URL_SERVER_SETTING);
+                if (String.IsNullOrWhiteSpace(url))
+                {
+                    return URL_SERVER_DEFAULT;
+                }
+                url = url.Trim();
+                return url.EndsWith("/") ? url : url + "/";
+            }
+        }
 
         /// <summary>
         /// 登録プログラムのURL
         /// </summary>
-        public static readonly String URL_REGISTER = "http://license-server.example/php/tblicense_register.php";
+        public static String URL_REGISTER { get { return URL_SERVER + "php/tblicense_register.php"; } }
 
         /// <summary>
         /// 登録完了プログラムのURL
         /// </summary>
-        public static readonly String URL_CONFIRM = "http://license-server.example/php/tblicense_confirmation.php";
+        public static String URL_CONFIRM { get { return URL_SERVER + "php/tblicense_confirmation.php"; } }
 
         /// <summary>
         /// 解除プログラムのURL
         /// </summary>
-        public static readonly String URL_RELEASE = "http://license-server.example/php/tblicense_release.php";
+        public static String URL_RELEASE { get { return URL_SERVER + "php/tblicense_release.php"; } }
 
         /// <summary>
         /// Request名
