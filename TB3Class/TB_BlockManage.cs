@@ -81,7 +81,6 @@ namespace TB3_Class
         public int screenOriginalHeight;
         public int shapeTypeIndexBackup = -1;       // 消しゴム切替前の形状リストのインデックス
         public bool LineEraserMode;                 // 線消去モード
-        public int guideMode;                       // 0: なし, 1: 補助線, 2: 方眼
         public bool guideModeSkip;
         public bool freeLineAndSpaceKey;
         public byte inputDevice;                    // 0: マウス・ペン, 2: タッチ操作
@@ -95,6 +94,8 @@ namespace TB3_Class
         private object backgroundDrawing;           // ImageDrawing of the capture
         private object cursorDrawLayerProperty;     // DrawingImage: cursor + time text
         private object timeTextGroup;               // DrawingGroup of the time text
+        private object guideGroup;                  // DrawingGroup of the guide lines
+        private int guideModeProperty;
         private object drawUpdateTimer;             // DispatcherTimer
         private DrawableBitmap lineBitmap;
         private DrawableBitmap interimBitmap;
@@ -129,6 +130,19 @@ namespace TB3_Class
                 {
                     value.ValueChanged += SeekSlider_ValueChanged;
                 }
+            }
+        }
+
+        /// <summary>
+        /// ガイド。0: なし, 1: 補助線（横線）, 2: 方眼 16:9。背景の上、線の下に描く
+        /// </summary>
+        public int guideMode
+        {
+            get { return guideModeProperty; }
+            set
+            {
+                guideModeProperty = value;
+                GuideDraw();
             }
         }
 
@@ -293,10 +307,14 @@ namespace TB3_Class
 
             Rect rect = new Rect(0, 0, width, height);
             ImageDrawing background = new ImageDrawing(backgroundImage, rect);
+            DrawingGroup guide = new DrawingGroup();
             DrawingGroup lineGroup = new DrawingGroup();
             lineGroup.Children.Add(background);
+            lineGroup.Children.Add(guide);
             lineGroup.Children.Add(new ImageDrawing(lineBitmap.DrawingBitmap, rect));
             backgroundDrawing = background;
+            guideGroup = guide;
+            GuideDraw();
             lineDrawLayerProperty = new DrawingImage(lineGroup);
 
             DrawingGroup textGroup = new DrawingGroup();
@@ -329,6 +347,30 @@ namespace TB3_Class
         }
 
         /// <summary>
+        /// ガイドを描き直す。補助線は 9 段の横線、方眼は 16 x 9 のます目
+        /// </summary>
+        private void GuideDraw()
+        {
+            if (guideGroup == null) return;
+            DrawingGroup group = (DrawingGroup)guideGroup;
+            group.Children.Clear();
+            if (guideModeProperty != 1 && guideModeProperty != 2) return;
+
+            GeometryGroup lines = new GeometryGroup();
+            for (int i = 1; i < 9; i++)
+            {
+                double y = screenHeight * i / 9;
+                lines.Children.Add(new LineGeometry(new Point(0, y), new Point(screenWidth, y)));
+            }
+            for (int i = 1; guideModeProperty == 2 && i < 16; i++)
+            {
+                double x = screenWidth * i / 16;
+                lines.Children.Add(new LineGeometry(new Point(x, 0), new Point(x, screenHeight)));
+            }
+            group.Children.Add(new GeometryDrawing(null, new Pen(new SolidColorBrush(Color.FromArgb(128, 128, 128, 128)), 1), lines));
+        }
+
+        /// <summary>
         /// グラフィックバッファ初期化（新しいキャプチャの前）
         /// </summary>
         public void RecBufferInitialize()
@@ -346,6 +388,7 @@ namespace TB3_Class
         {
             LineAllErase();
             TimeTextClear();
+            guideMode = 0;
             tbDrawing.DrawLayerAllClear(false);
             captureMode = 0;
         }
@@ -500,11 +543,12 @@ namespace TB3_Class
         }
 
         /// <summary>
-        /// 録画または再生を止める。録画なら描画データを DD.PMD に保存する
+        /// 録画または再生を止める。録画なら描画データを DD.PMD に保存する。ガイドも止める
         /// </summary>
         public void Stop()
         {
             DrawUpdateTimerStop();
+            guideMode = 0;
             if (recordingBusy)
             {
                 tbSoundRec.Stop();
@@ -880,8 +924,16 @@ namespace TB3_Class
             if (!tbSetting.StorePathNameLoad(false, ref blockPath, ref contentsPath)) result = false;
             blockDataStorePath = StorePathGet(blockPath, BLOCK_FOLDER_NAME);
             contentsDataStorePath = StorePathGet(contentsPath, CONTENTS_FOLDER_NAME);
-            Directory.CreateDirectory(blockDataStorePath);
-            Directory.CreateDirectory(contentsDataStorePath);
+            try
+            {
+                Directory.CreateDirectory(blockDataStorePath);
+                Directory.CreateDirectory(contentsDataStorePath);
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e);
+                result = false;
+            }
 
             bool horizontalViewLayout = false;
             bool columnViewLayout = false;
@@ -898,7 +950,7 @@ namespace TB3_Class
 
             if (tbDrawing != null && !PenSettingLoad()) result = false;
             // The voice is written where the blocks are, also after the folder changed.
-            if (tbSoundRec != null) tbSoundRec.VoiceDataStorePath = blockDataStorePath;
+            if (tbSoundRec != null) VoiceDataStorePathSet();
             return result;
         }
 
@@ -910,6 +962,13 @@ namespace TB3_Class
             bool result = tbSetting.TbRegistryAllDelete();
             SettingDataLoad();
             return result;
+        }
+
+        // Separate methods, so that the settings also load where the pen and the recorder cannot.
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void VoiceDataStorePathSet()
+        {
+            tbSoundRec.VoiceDataStorePath = blockDataStorePath;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
