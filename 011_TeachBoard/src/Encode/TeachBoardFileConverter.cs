@@ -28,6 +28,15 @@ namespace TeachBoard.Encode
         private int blockNumber;
         private bool disposed;
 
+        /// <summary>
+        /// ファイルのエディション。SchoolSet(エディション"04","05")のファイルはループ・スピード再生情報(lpf, qsf)を持ちます。
+        /// </summary>
+        public enum SystemEditionTypes
+        {
+            Standard,
+            SchoolSet
+        }
+
         public event EventHandler<EncodeElapsedEventArgs> EncodeElapsed; // 진행시 이벤트
         public event EventHandler<EncodeCompletionEventArgs> EncodeCompletion; // 진행완료 이벤트
 
@@ -199,6 +208,13 @@ namespace TeachBoard.Encode
                 }
             }).ContinueWith(t =>
             {
+                // A failed encoding task is reported as Failure, not as Complete.
+                if (t.IsFaulted)
+                {
+                    Console.WriteLine("Encoding Failed..." + t.Exception.GetBaseException().Message);
+                    OnEncodeCompletion(new EncodeCompletionEventArgs(EncodeState.Failure, OutputPath));
+                    return;
+                }
                 Console.WriteLine("Encoding Finished...OK");
                 OnEncodeCompletion(new EncodeCompletionEventArgs(EncodeState.Complete, OutputPath));
             }, uitaskScheduler);
@@ -401,9 +417,7 @@ namespace TeachBoard.Encode
             byte[] image;
             if (ImageTypePng(imageList[index]))
             {
-                JpegBitmapEncoder jpgEnc = new JpegBitmapEncoder();
-                jpgEnc.QualityLevel = 100;
-                image = ImageEncoder.EncodeImage(File.ReadAllBytes(imageList[index]), jpgEnc);
+                image = PngToJpeg(imageList[index]);
             }
             else
             {
@@ -428,6 +442,14 @@ namespace TeachBoard.Encode
 
             bw.Write(sound.Length);
             bw.Write(sound);
+        }
+
+        //PNG를 JPEG로 변환 (WPF 인코더는 이 메서드 안에만 둠: 나머지 ResourceWriting은 WPF 없이 실행됨)
+        private byte[] PngToJpeg(string path)
+        {
+            JpegBitmapEncoder jpgEnc = new JpegBitmapEncoder();
+            jpgEnc.QualityLevel = 100;
+            return ImageEncoder.EncodeImage(File.ReadAllBytes(path), jpgEnc);
         }
 
         /// <summary>

@@ -8,7 +8,7 @@ using System.Windows;
 using System.Globalization;
 using TeachBoard.Data;
 using TeachBoard.Decode;
-using static TeachBoard.TeachBoardFileConverter;
+using static TeachBoard.Encode.TeachBoardFileConverter;
 
 namespace TeachBoard.Encode {
 	public class TeachBoardFileEditor: HeaderCode {

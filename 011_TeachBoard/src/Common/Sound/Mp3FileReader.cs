@@ -27,7 +27,7 @@ namespace TeachBoard.Common.Sound
         {
             if (BitConverter.IsLittleEndian)
             {
-                return (bytes.Reverse()).ToArray();
+                return (Enumerable.Reverse(bytes)).ToArray();
             }
             else
             {
@@ -85,8 +85,9 @@ namespace TeachBoard.Common.Sound
 
                             WorkByte = (mp3r.ReadByte());
                             obj.Id = (WorkByte & 0x18) / 8;
-                            // Version value 1 is reserved in MPEG headers; 2 and 3 index the
-                            // tables through Id - 2, and 0 fails the lookup below.
+                            // Version value 1 is reserved in MPEG headers; 2 (MPEG-2) and 3
+                            // (MPEG-1) index the tables through Id - 2, and 0 (MPEG-2.5) uses the
+                            // MPEG-2 row at half the sampling rate.
                             if (obj.Id == 1)
                             {
                                 throw(new FormatException());
@@ -99,15 +100,16 @@ namespace TeachBoard.Common.Sound
                             obj.Sampling = (WorkByte & 0x0c) / 4;
                             obj.Pudding = (WorkByte & 0x02) / 2;
 
-                            // A rate, layer or version index outside the tables throws, and the
-                            // method then returns NaN.
-                            rate = Exc_Bitrate[obj.Id - 2, obj.Layer - 1, obj.Rate - 1];
+                            // A rate or layer index outside the tables throws, and the method
+                            // then returns NaN.
+                            int ver = (obj.Id == 0) ? 0 : obj.Id - 2;
+                            rate = Exc_Bitrate[ver, obj.Layer - 1, obj.Rate - 1];
                             Rates.Add(rate);
 
-                            SamplingRate = Exc_Sampling[obj.Id - 2, obj.Sampling];
+                            SamplingRate = Exc_Sampling[ver, obj.Sampling] / ((obj.Id == 0) ? 2 : 1);
                             // Frame length in bytes, e.g. 1152 * 128 * 1000 / 8 / 44100 = 417,
                             // plus the padding bit.
-                            PaddingSize = (int)((Exc_SampleNum[obj.Id - 2, obj.Layer - 1] * rate * 1000) / 8 / (SamplingRate)) + obj.Pudding;
+                            PaddingSize = (int)((Exc_SampleNum[ver, obj.Layer - 1] * rate * 1000) / 8 / (SamplingRate)) + obj.Pudding;
 
                             if (obj.Layer == 3)
                             {
