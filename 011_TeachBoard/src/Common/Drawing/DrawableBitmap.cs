@@ -19,7 +19,7 @@ namespace TeachBoard.Common.Drawing
     /// 描画データを再現するレイヤー用ビットマップ
     /// </summary>
     /// <remarks>
-    /// The pixels live in one Pbgra32 buffer (the same layout as GDI+ Format32bppPArgb) and are
+    /// The pixels live in a GDI+ Format32bppPArgb bitmap (the same layout as WPF Pbgra32) and are
     /// drawn with GDI+. The WPF bitmap is made by the DrawingBitmap getter, and no field has a WPF
     /// type, so the drawing itself also runs where WPF is absent and on any thread. Once the getter
     /// has made the WPF bitmap, every change is copied into it when drawn on its thread, so a
@@ -29,10 +29,8 @@ namespace TeachBoard.Common.Drawing
     {
         private int width;
         private int height;
-        private int stride;
         private double dpi;
         private bool opaque;
-        private IntPtr pixels;
         private Bitmap bitmap;
         private object drawingBitmap; // WriteableBitmap
         private Rectangle dirty;
@@ -51,9 +49,7 @@ namespace TeachBoard.Common.Drawing
             this.height = height;
             this.dpi = dpi;
             this.opaque = opaque;
-            stride = width * 4;
-            pixels = Marshal.AllocHGlobal(stride * height);
-            bitmap = new Bitmap(width, height, stride, PixelFormat.Format32bppPArgb, pixels);
+            bitmap = new Bitmap(width, height, PixelFormat.Format32bppPArgb);
             bitmap.SetResolution((float)dpi, (float)dpi);
             Clear();
         }
@@ -108,10 +104,12 @@ namespace TeachBoard.Common.Drawing
 
             int value = opaque ? Color.White.ToArgb() : 0;
             int[] row = Enumerable.Repeat(value, rect.Width).ToArray();
-            for (int y = rect.Top; y < rect.Bottom; y++)
+            BitmapData data = bitmap.LockBits(rect, ImageLockMode.WriteOnly, PixelFormat.Format32bppPArgb);
+            for (int y = 0; y < rect.Height; y++)
             {
-                Marshal.Copy(row, 0, pixels + y * stride + rect.Left * 4, rect.Width);
+                Marshal.Copy(row, 0, data.Scan0 + y * data.Stride, rect.Width);
             }
+            bitmap.UnlockBits(data);
             Changed(rect);
         }
 
@@ -372,7 +370,9 @@ namespace TeachBoard.Common.Drawing
             dirty = Rectangle.Empty;
             if (rect.Width > 0 && rect.Height > 0)
             {
-                wb.WritePixels(new System.Windows.Int32Rect(rect.X, rect.Y, rect.Width, rect.Height), pixels, stride * height, stride, rect.X, rect.Y);
+                BitmapData data = bitmap.LockBits(rect, ImageLockMode.ReadOnly, PixelFormat.Format32bppPArgb);
+                wb.WritePixels(new System.Windows.Int32Rect(rect.X, rect.Y, rect.Width, rect.Height), data.Scan0, data.Stride * rect.Height, data.Stride);
+                bitmap.UnlockBits(data);
             }
         }
 
@@ -384,12 +384,9 @@ namespace TeachBoard.Common.Drawing
             if (!disposed)
             {
                 bitmap.Dispose();
-                Marshal.FreeHGlobal(pixels);
-                pixels = IntPtr.Zero;
                 drawingBitmap = null;
                 disposed = true;
             }
-            GC.SuppressFinalize(this);
         }
     }//DrawableBitmap
 
