@@ -27,7 +27,7 @@ namespace TeachBoard.Common.Sound
         {
             if (BitConverter.IsLittleEndian)
             {
-                return (Enumerable.Reverse(bytes)).ToArray();
+                return (bytes.Reverse()).ToArray();
             }
             else
             {
