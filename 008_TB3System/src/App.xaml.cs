@@ -42,8 +42,8 @@ namespace TB3_System
       //２重設定確認
       if (StartInstance())
       {
-        // AppProcessKill returns false only when no process with this name is found, so the mutex
-        // holder could not be ended.
+        // AppProcessKill returns false only when no other process with this name is found, so the
+        // mutex holder could not be ended.
         if (!AppProcessKill())
         {
           File.Delete(AppDomain.CurrentDomain.BaseDirectory + @"System\ai");
@@ -135,11 +135,14 @@ namespace TB3_System
     {
       bool chk = false;
       // The name is taken from the AppDomain friendly name without its extension, so every process
-      // started from the same exe name matches, including this one.
+      // started from the same exe name matches; this one is skipped.
       Process[] _ps = Process.GetProcessesByName(System.IO.Path.GetFileNameWithoutExtension(AppDomain.CurrentDomain.FriendlyName));
+      int currentId = Process.GetCurrentProcess().Id;
 
       for (int i = 0; i < _ps.Length; i++)
       {
+        if (_ps[i].Id == currentId)
+          continue;
         _ps[i].Kill();
         chk = true;
       }
@@ -223,17 +226,17 @@ namespace TB3_System
           System.Reflection.Assembly.GetExecutingAssembly();
 
       System.Reflection.AssemblyTitleAttribute title =
-          System.Reflection.Attribute.GetCustomAttribute(
+          System.Attribute.GetCustomAttribute(
               asm, typeof(System.Reflection.AssemblyTitleAttribute))
           as System.Reflection.AssemblyTitleAttribute;
 
       System.Reflection.AssemblyProductAttribute product =
-          System.Reflection.Attribute.GetCustomAttribute(
+          System.Attribute.GetCustomAttribute(
               asm, typeof(System.Reflection.AssemblyProductAttribute))
           as System.Reflection.AssemblyProductAttribute;
 
       System.Reflection.AssemblyCompanyAttribute company =
-          System.Reflection.Attribute.GetCustomAttribute(
+          System.Attribute.GetCustomAttribute(
               asm, typeof(System.Reflection.AssemblyCompanyAttribute))
           as System.Reflection.AssemblyCompanyAttribute;
 

@@ -737,8 +737,7 @@ namespace TB3_System
                 this.productionBar.Separator2.Source = this.partsImage[15];     //4列目ペン、一括消しゴムの左上の仕切線
                 this.productionBar.Separator2.Margin = new Thickness(10, complexBottomMargin, 0, 0);
             }
-            // This sets the window's own Separator2, not productionBar.Separator2.
-            this.Separator2.Visibility = Visibility.Visible;    // ペン、一括消しゴム透過設定時のセパレート
+            this.productionBar.Separator2.Visibility = Visibility.Visible;    // ペン、一括消しゴム透過設定時のセパレート
 
             // Capture, image import, whiteboard, blackboard and record appear only in modes 1 and
             // 2. This matches the click handlers, which are attached only in those modes in

@@ -193,7 +193,7 @@ namespace TB3_System {
 			controlModeStatusFlag = 8;/*0008*/
 			int marginLeft = 6;
 			int marginTop = 573 + ((int)productionBar.ActualHeight - 768);// 573
-			Separator1.Visibility = Visibility.Hidden;
+			productionBar.Separator1.Visibility = Visibility.Hidden;
 			DrawingToolVisible(false);
 			//
 			if(!App.tbBlockManage.productionBarViewLayout.columnViewLayout) {

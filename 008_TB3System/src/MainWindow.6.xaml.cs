@@ -133,11 +133,10 @@ namespace TB3_System {
                 //JPGorPNGは、BMPに変換する必要がある メモリ上でI/F間の転送が必要
                 ProcessWindowVisible(true, false, "", tbLocalize.StatusAndControlMessageSearch("S", 2));
                 // A BMP is loaded and copied as SS.BMP as it is; JPEG and PNG are converted to BMP
-                // through Save. File.Copy here does not overwrite, so an existing SS.BMP makes it
-                // throw.
+                // through Save. The copy overwrites an SS.BMP left from an earlier capture.
                 if(string.Compare(Path.GetExtension(fileName), ".bmp", true) == 0) {
                     App.tbBlockManage.tbImage.Load(fileName);
-                    File.Copy(fileName, App.tbBlockManage.blockDataStorePath + "SS.BMP");
+                    File.Copy(fileName, App.tbBlockManage.blockDataStorePath + "SS.BMP", true);
                 } else if((string.Compare(Path.GetExtension(fileName), ".jpg", true) == 0 ||
                     string.Compare(Path.GetExtension(fileName), ".jpeg", true) == 0 ||
                     string.Compare(Path.GetExtension(fileName).ToLower(), ".png", true) == 0)) {
@@ -291,7 +290,7 @@ namespace TB3_System {
                         TB3_Image.ImageSaveFormat.BMP)) {
                         ProcessWindowVisible(false);
                         Mouse.OverrideCursor = tmpCursor;
-                        productionBar.WindowAreaHidden(true);
+                        productionBar.WindowAreaHidden(false);
 
                         //ショートカットキー入力を有効にする
                         KeyCaptureStart();
@@ -318,7 +317,7 @@ namespace TB3_System {
                         false,
                         App.tbBlockManage.tbDrawing.penDataVersion,
                         App.tbBlockManage.importContentsDataName,
-                        null, null,
+                        null, App.tbBlockManage.workDataStorePath,
                         App.tbBlockManage.workDataStorePath)) {
                         ProcessWindowVisible(false, true);
                         Mouse.OverrideCursor = tmpCursor;
@@ -345,7 +344,7 @@ namespace TB3_System {
                         TB3_Image.ImageSaveFormat.BMP)) {
                         ProcessWindowVisible(false);
                         Mouse.OverrideCursor = tmpCursor;
-                        productionBar.WindowAreaHidden(true);
+                        productionBar.WindowAreaHidden(false);
 
                         //ショートカットキー入力を有効にする
                         KeyCaptureStart();
@@ -516,8 +515,9 @@ namespace TB3_System {
             //ショートカットキー入力を有効にする
             KeyCaptureStart();
             App.tbBlockManage.StanbyMode(true);
-            // Only added here; PreviewPlayProcessing removes the handler before adding it, which
-            // guards against adding it twice.
+            // The handler is removed before it is added, as in PreviewPlayProcessing, so repeated
+            // captures do not add it twice.
+            CompositionTarget.Rendering -= new EventHandler(this.CompositionTarget_Rendering);
             CompositionTarget.Rendering += new EventHandler(this.CompositionTarget_Rendering);
             return true;
         }
@@ -932,7 +932,7 @@ namespace TB3_System {
                     TB3_Image.ImageSaveFormat.BMP)) {
                     ProcessWindowVisible(false);
 
-                    productionBar.WindowAreaHidden(true);
+                    productionBar.WindowAreaHidden(false);
 
                     //ショートカットキー入力を有効にする
                     KeyCaptureStart();

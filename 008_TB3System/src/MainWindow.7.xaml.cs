@@ -657,7 +657,7 @@ namespace TB3_System
         /// <param name="mode">タイトル（T:％,F:----）</param>
         /// <param name="title">タイトル文字列</param>
         /// <param name="statusMessage">ステータスメッセージ</param>
-        private void ProcessWindowVisible(bool visible, bool mode, string title, string statusMessage)
+        private void ProcessWindowVisible(bool visible, bool mode = false, string title = "", string statusMessage = "")
         {
             // The production bar is disabled while the progress window is open and enabled again
             // when it closes.

@@ -577,7 +577,7 @@ namespace TB3_System.ViewModels
                     {
                         // The separator is appended so the stored path always ends in a backslash;
                         // a cancelled dialog leaves both paths unchanged.
-                        var path = FileManager.SelectDirectory(string.Empty);
+                        var path = TeachBoard.Common.FileManager.GetOutputFilePath(string.Empty);
                         if (!string.IsNullOrEmpty(path))
                         {
                             var fname = param as string;

@@ -1,0 +1,45 @@
+namespace TB3_System.Models
+{
+    /// <summary>
+    /// 設定画面の確認メッセージ（言語ファイル 2000 の M 番号）
+    /// </summary>
+    public enum MessageType
+    {
+        QUESTION_SETTINGS_WINDOW_RESET = 0,
+    }
+
+    /// <summary>
+    /// 設定画面の表示文字列（言語ファイル 2000 の C 番号）
+    /// </summary>
+    public enum ControlMessageID
+    {
+        SETTINGS_TITLE = 0,
+        SETTINGS_POSI_TEXT,
+        SETTINGS_NEGA_TEXT,
+        SETTINGS_CLER_TEXT,
+        SETTINGS_REFER_TEXT,
+        SETTINGS_OPEN_TEXT,
+        SETTINGS_GENERAL_HEADER,
+        SETTINGS_CREATION_HEADER,
+        SETTINGS_BLOCKS_TEXT,
+        SETTINGS_CONTENTS_TEXT,
+        SETTINGS_PRESS_AND_HOLD_TEXT,
+        SETTINGS_RESTART_TEXT,
+        SETTINGS_APP_STARTUP_UPDATE,
+        SETTINGS_APP_IMMED_UPDATE,
+        SETTINGS_CURSOR_TEXT,
+        SETTINGS_PRODUCT_SIDE_TEXT,
+        SETTINGS_LEFT_SIDE_TEXT,
+        SETTINGS_RIGHT_SIDE_TEXT,
+        SETTINGS_PRODUCT_COLUMN_TEXT,
+        SETTINGS_SINGLE_TEXT,
+        SETTINGS_MULTIPLE_TEXT,
+        SETTINGS_INFORMATION_HEADER,
+        SETTINGS_VERSION_LABEL,
+        SETTINGS_LICENSE_LABEL,
+        APP_INFORMATION_AUTHOR_TEXT,
+        APP_INFORMATION_NONE_LICENSE,
+        APP_INFORMATION_VALID_LICENSE,
+        APP_INFORMATION_WEBSITE_TEXT,
+    }
+}
