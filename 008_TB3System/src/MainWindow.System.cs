@@ -45,20 +45,6 @@ namespace TB3_System
                 TB_UAM tbUam = new TB_UAM();
                 LicenseEdition.Apply(App.tbBase, tbUam.ReadLicenseFile(), DateTime.Today);
 
-                // 解除命令（-release）：サーバーで解除できたときだけライセンスファイルを削除し、
-                // ライセンスなしのエディションに戻す
-                if (LicenseEdition.ReleaseRequested(App.CommandLineArgs))
-                {
-                    LicenseEdition.Release(tbUam, (released) =>
-                    {
-                        if (released)
-                        {
-                            LicenseEdition.Apply(App.tbBase, null, DateTime.Today);
-                        }
-                        App.tbBase.LogFile(released ? "license released." : "license release failed.");
-                    });
-                }
-
                 // ブロック管理（描画・録音・再生・設定）。録音クラスが UI スレッドを使うので、ここで作る
                 App.tbBlockManage = new TB_BlockManage(PenCanvas);
 
@@ -90,6 +76,20 @@ namespace TB3_System
 
                 // トップメニュー
                 TopMenuWindowInitialize();
+
+                // 解除命令（-release）：サーバーで解除できたときだけライセンスファイルを削除し、
+                // ライセンスなしのエディションに戻す
+                if (LicenseEdition.ReleaseRequested(App.CommandLineArgs))
+                {
+                    LicenseEdition.Release(tbUam, (released) =>
+                    {
+                        if (released)
+                        {
+                            LicenseEdition.Apply(App.tbBase, null, DateTime.Today);
+                        }
+                        App.tbBase.LogFile(released ? "license released." : "license release failed.");
+                    });
+                }
                 return true;
             }
             catch (Exception e)
@@ -105,6 +105,15 @@ namespace TB3_System
 
         private void MainWindow_Closing(object sender, CancelEventArgs e)
         {
+            // 描画オーバーレイを直接閉じる時（Alt+F4）も、キャプチャ中は確認する
+            if (App.tbBlockManage != null && App.tbBlockManage.captureMode > 0)
+            {
+                if (tbLocalize.MessageSearch("M", 7) == MessageBoxResult.Cancel)
+                {
+                    e.Cancel = true;
+                    return;
+                }
+            }
             // 制作バーはこのウィンドウと一緒に閉じる。後始末は MainWindow_Closed で行う
             mainWindowClosing = true;
         }
