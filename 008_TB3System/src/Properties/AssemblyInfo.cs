@@ -1,4 +1,5 @@
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
 // App.GetDumpPath builds the crash report path from the company, product and title.
@@ -12,6 +13,9 @@ using System.Runtime.InteropServices;
 [assembly: AssemblyCulture("")]
 
 [assembly: ComVisible(false)]
+
+// The tests reach the internal models (SystemUpdater) and the settings.
+[assembly: InternalsVisibleTo("TeachBoard.Tests")]
 
 [assembly: AssemblyVersion("3.2.0.0")]
 [assembly: AssemblyFileVersion("3.2.0.0")]
