@@ -417,12 +417,10 @@ namespace TB3_System
         /// </summary>
         private void ContentImportButton_Click(object sender, RoutedEventArgs e)
         {
-            this.BlockImpoert = true;
             string btnName = ((System.Windows.Controls.Button)sender).Name;
 
             // The choice dialog appears only in admin mode and in production modes below 3.
-            // Closing the dialog without confirming cancels the import, but BlockImpoert is left
-            // set to true.
+            // Closing the dialog without confirming cancels the import.
             if (App.SysAdMode && App.tbBase.productionMode < 3)
             {
                 SelectWindow sl = new SelectWindow();
@@ -442,6 +440,8 @@ namespace TB3_System
 
             if (this.CaptureProcessing(btnName))
             {
+                // Set only once the import went through, so a cancelled dialog leaves no Play button.
+                this.BlockImpoert = true;
                 this.ProductState = ProductTypes.Standby;
             }
         }

@@ -449,13 +449,13 @@ namespace TB3_System {
                     // 音声ファイルデータ
                     var srcaudP = itemMain.BlockData.AudioPath;
                     var extAd = Path.GetExtension(srcaudP);
-                    // MP3 audio is converted to VD.WAV; other audio is copied keeping its
-                    // extension, so only a WAV source ends up as VD.WAV.
+                    // MP3 audio is converted to VD.WAV; other audio (.wav/.wave) is copied as
+                    // VD.WAV, the name every later step reads.
                     if(extAd.ToLower().Equals(".mp3")) {
                         var destaudP = Path.Combine(App.tbBlockManage.blockDataStorePath, "VD.WAV");
                         TB3_Class.TB_Decode.Mp3ToWav(srcaudP, destaudP);
                     } else {
-                        var destaudP = Path.Combine(App.tbBlockManage.blockDataStorePath, "VD" + extAd);
+                        var destaudP = Path.Combine(App.tbBlockManage.blockDataStorePath, "VD.WAV");
                         File.Copy(srcaudP, destaudP, true);
                     }
                 } catch(Exception e) {

@@ -1,7 +1,9 @@
 namespace TB3_System.ViewModels
 {
     using System;
+    using System.Collections.Generic;
     using System.Collections.ObjectModel;
+    using System.IO;
     using System.Threading;
     using System.Threading.Tasks;
     using System.Windows;
@@ -86,8 +88,15 @@ namespace TB3_System.ViewModels
             // IsLoading表示の遅延を挟む
             Task.Delay(500).ContinueWith((t) =>
             {
-                this.LoadcDataTask(blkpath);
-                this.IsLoading = false;
+                try
+                {
+                    this.LoadcDataTask(blkpath);
+                }
+                finally
+                {
+                    // A failed load must not leave the dialog in the loading state.
+                    this.IsLoading = false;
+                }
             });
         }
 
@@ -98,7 +107,9 @@ namespace TB3_System.ViewModels
         private void LoadcDataTask(string blkpath)
         {
             // ブロック情報の読み込み
-            var originalBlockList = TBSysManager.GetBlockList(blkpath);
+            // GetBlockList returns null when a file kind is missing, and throws on a missing folder;
+            // both mean "no block".
+            var originalBlockList = (Directory.Exists(blkpath) ? TBSysManager.GetBlockList(blkpath) : null) ?? new List<TBBlock>();
 
             this.LoadItems = 0;
             // A block that throws is skipped and does not advance i, so LoadItems counts only
