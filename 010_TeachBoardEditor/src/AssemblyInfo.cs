@@ -1,4 +1,5 @@
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Resources;
 using System.Runtime.InteropServices;
 using System.Windows;
@@ -6,6 +7,7 @@ using System.Windows;
 [assembly: AssemblyTitle("TeachBoardEditor")]
 [assembly: AssemblyDescription("")]
 [assembly: AssemblyConfiguration("")]
+[assembly: AssemblyCompany("TeachBoard")]
 [assembly: AssemblyProduct("TeachBoardEditor")]
 [assembly: AssemblyCopyright("Copyright ©  2017-2018")]
 [assembly: AssemblyTrademark("")]
@@ -13,6 +15,7 @@ using System.Windows;
 
 [assembly: ThemeInfo(ResourceDictionaryLocation.ExternalAssembly, ResourceDictionaryLocation.SourceAssembly)]
 [assembly: ComVisible(false)]
+[assembly: InternalsVisibleTo("TeachBoard.Tests")]
 
 [assembly: Guid("0b04cff3-0410-4bd9-96dd-6dd525ed1bdd")]
 

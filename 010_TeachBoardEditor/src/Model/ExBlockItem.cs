@@ -29,6 +29,7 @@ namespace TeachBoardEditor.Model
         private BitmapImage _thumbdrawing;
         private string _filename;
         private bool _editsign;
+        private bool _stopsign;
         private bool _chaptersign;
         private string _chaptername;
 
@@ -67,7 +68,7 @@ namespace TeachBoardEditor.Model
         /// <summary> 텍스트 편집 진행 여부 </summary>
         public bool EditSign { get { return _editsign; } set { _editsign = value; RaisePropertyChanged(nameof(EditSign)); } }
         /// <summary> 정지 모션 여부 </summary>
-        public bool StopSign { get; set; }
+        public bool StopSign { get { return _stopsign; } set { _stopsign = value; RaisePropertyChanged(nameof(StopSign)); } }
         /// <summary> 단원 마크 유무 </summary>
         public bool ChapterSign { get { return _chaptersign; } set { _chaptersign = value; RaisePropertyChanged(nameof(ChapterSign)); } }
         /// <summary> 이미지 리소스 경로 </summary>
@@ -205,7 +206,7 @@ namespace TeachBoardEditor.Model
         /// </summary>
         /// <param name="time">시간</param>
         /// <returns>문자열</returns>
-        private string PlayTimeConversion(double time)
+        internal static string PlayTimeConversion(double time)
         {
             // Example: 83,500 ms gives "00:01:23". Fractional seconds are dropped, and "hh" shows
             // only the hours part, so whole days do not appear.
@@ -232,7 +233,7 @@ namespace TeachBoardEditor.Model
         /// </summary>
         /// <param name="size">파일 크기</param>
         /// <returns>문자열</returns>
-        private string FileSizeConversion(long size)
+        internal static string FileSizeConversion(long size)
         {
             // Uses 1024-based units with one decimal in the current culture. Example: 1,572,864
             // gives "1.5 MB", 2,048 gives "2.0 KB" and 512 gives "512 B".

@@ -363,6 +363,9 @@ namespace TeachBoardEditor.View
                     // Blocks until the drop or cancel; LineBox_Drop may run inside this call and
                     // reset innerItems and duplicateItem.
                     DragDrop.DoDragDrop(lbox, selecteditems, DragDropEffects.Move);
+                    // A drag that ended outside the line never reached LineBox_Drop, and its
+                    // mouse-up was taken by the drag loop, so the flag is cleared here.
+                    innerItems = false;
                     return true;
                 }
             }

@@ -74,8 +74,8 @@ namespace TeachBoardEditor.ViewModel {
 
         private void CreateProcessing(string fileName) {
             // Files like "a.png" and "a.wav" share the key "a" and so build the same block.
-            var itemId = Path.GetFileNameWithoutExtension(fileName);
-            var ext = Path.GetExtension(fileName);
+            var itemId = System.IO.Path.GetFileNameWithoutExtension(fileName);
+            var ext = System.IO.Path.GetExtension(fileName).ToLower();
             var itemType = FileManager.GetItemType(fileName);
 
             // Files that are not part of a block are ignored.
@@ -120,8 +120,8 @@ namespace TeachBoardEditor.ViewModel {
         }
 
         private void DeleteProcessing(string fileName) {
-            var itemId = Path.GetFileNameWithoutExtension(fileName);
-            var ext = Path.GetExtension(fileName);
+            var itemId = System.IO.Path.GetFileNameWithoutExtension(fileName);
+            var ext = System.IO.Path.GetExtension(fileName).ToLower();
 
             if(FileManager.GetItemType(fileName) == ItemType.Other) {
                 return;

@@ -374,6 +374,7 @@ namespace TeachBoardEditor.ViewModel
 					updateTimer.Stop();
 				}
 				Resource = null;
+				soundPlayer.Close();
 				soundPlayer = null;
 
 				if (tbDrawer != null) tbDrawer.Dispose();

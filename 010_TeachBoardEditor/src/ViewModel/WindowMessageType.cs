@@ -11,7 +11,7 @@ namespace TeachBoardEditor.ViewModel
 
     public enum VoidMessageType
     {
-        Close,
+        EditorClose,
         PositiveClose,
         NegativeClose
     }
