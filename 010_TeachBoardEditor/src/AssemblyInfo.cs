@@ -1,5 +1,4 @@
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Resources;
 using System.Runtime.InteropServices;
 using System.Windows;
@@ -15,7 +14,6 @@ using System.Windows;
 
 [assembly: ThemeInfo(ResourceDictionaryLocation.ExternalAssembly, ResourceDictionaryLocation.SourceAssembly)]
 [assembly: ComVisible(false)]
-[assembly: InternalsVisibleTo("TeachBoard.Tests")]
 
 [assembly: Guid("0b04cff3-0410-4bd9-96dd-6dd525ed1bdd")]
 
