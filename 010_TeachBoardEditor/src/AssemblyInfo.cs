@@ -6,6 +6,7 @@ using System.Windows;
 [assembly: AssemblyTitle("TeachBoardEditor")]
 [assembly: AssemblyDescription("")]
 [assembly: AssemblyConfiguration("")]
+[assembly: AssemblyCompany("TeachBoard")]
 [assembly: AssemblyProduct("TeachBoardEditor")]
 [assembly: AssemblyCopyright("Copyright ©  2017-2018")]
 [assembly: AssemblyTrademark("")]

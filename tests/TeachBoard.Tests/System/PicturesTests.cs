@@ -10,6 +10,7 @@ namespace TeachBoard.Tests.TB3System
     // (TopMenuWindowInitialize, ProductionBarUILoading) and its icon from System\app.ico. Every
     // name the code loads must ship (copied beside the exe, and so beside the tests) as an image
     // that an ordinary image reader opens.
+    [Collection("System folder")]
     public class PicturesTests
     {
         [Fact]

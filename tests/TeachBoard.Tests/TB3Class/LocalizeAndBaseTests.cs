@@ -65,10 +65,13 @@ namespace TeachBoard.Tests.TB3Class
         }
     }
 
+    // shares the System folder beside the tests with the pictures test: not run at the same time
+    [Collection("System folder")]
     public class BaseTests : IDisposable
     {
         private readonly string tempFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Temp");
         private readonly string systemFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "System");
+        private byte[] shippedIcon;    // TB3_System's own app.ico, copied beside the tests
 
         public void Dispose()
         {
@@ -81,6 +84,7 @@ namespace TeachBoard.Tests.TB3Class
             {
                 if (Directory.Exists(folder) && Directory.GetFileSystemEntries(folder).Length == 0) Directory.Delete(folder);
             }
+            if (shippedIcon != null) File.WriteAllBytes(Path.Combine(systemFolder, "app.ico"), shippedIcon);
         }
 
         [Fact]
@@ -106,6 +110,7 @@ namespace TeachBoard.Tests.TB3Class
         {
             Directory.CreateDirectory(Path.Combine(systemFolder, "Data"));
             File.Delete(Path.Combine(systemFolder, "TB3_System.log"));
+            if (File.Exists(Path.Combine(systemFolder, "app.ico"))) shippedIcon = File.ReadAllBytes(Path.Combine(systemFolder, "app.ico"));
             File.WriteAllText(Path.Combine(systemFolder, "ai"), "x");
             File.WriteAllText(Path.Combine(systemFolder, "app.ico"), "x");
             File.WriteAllText(Path.Combine(systemFolder, "Data", "tb3class-test.TB3_IMG"), "ui image");
