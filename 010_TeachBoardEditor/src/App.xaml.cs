@@ -34,7 +34,9 @@ namespace TeachBoardEditor
             Exit += Application_Exit;
             DispatcherUnhandledException += Application_DispatcherUnhandledException;
 
-            Application.LoadComponent( this, new Uri( "/TeachBoardEditor;component/app.xaml", UriKind.Relative ) );
+            // The generated Main has already loaded app.xaml through InitializeComponent; a second
+            // LoadComponent would add its resources again and throw, so only the guarded call stays.
+            InitializeComponent();
 
 			
 			// The key comes from the GUID of the Type object's own type, not of this assembly, so
