@@ -120,6 +120,12 @@ namespace TB3_Class
         /// </summary>
         private void wavePlayer_PlaybackStopped(object sender, StoppedEventArgs e)
         {
+            // The event is posted to the UI thread: one that a player raised before Stop or a new
+            // Play replaced it arrives late and belongs to no current playback.
+            if (!ReferenceEquals(sender, wavePlayer))
+            {
+                return;
+            }
             if (e.Exception != null)
             {
                 Console.WriteLine(e.Exception);

@@ -189,6 +189,20 @@ namespace TeachBoard.Tests.Engine
             Assert.False(loaded.productionBarCursorViewVisibleStatus);
         }
 
+        [Fact]
+        public void LateStopEventOfAReplacedPlayerIsIgnored()
+        {
+            // NAudio posts PlaybackStopped to the UI thread with the handler taken before Stop or
+            // a new Play unhooked it, so it can arrive when the player is gone or replaced.
+            var play = new TB_SoundPlay();
+            bool ended = false;
+            play.PlaybackEnded += (sender, e) => ended = true;
+            typeof(TB_SoundPlay).GetMethod("wavePlayer_PlaybackStopped", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(play, new object[] { new object(), new StoppedEventArgs() });
+            Assert.False(ended);
+            Assert.Null(play.wavePlayer);
+        }
+
         [Theory]
         [InlineData(83500, "00:01:23")]
         [InlineData(3723999, "01:02:03")]
