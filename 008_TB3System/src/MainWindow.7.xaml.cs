@@ -469,6 +469,13 @@ namespace TB3_System
                     }
                     else
                     {
+                        // As for E: an eraser chosen in the list has no tool to go back to (index
+                        // -1 would select nothing, and the next tick's table lookup throws).
+                        if (App.tbBlockManage.shapeTypeIndexBackup == -1)
+                        {
+                            return;
+                        }
+
                         productionBar.ShapeListBox01.SelectedIndex = App.tbBlockManage.shapeTypeIndexBackup;
                         App.tbBlockManage.shapeTypeIndexBackup = -1;
                     }
@@ -488,6 +495,13 @@ namespace TB3_System
                     }
                     else
                     {
+                        // As for E: an eraser chosen in the list has no tool to go back to (index
+                        // -1 would select nothing, and the next tick's table lookup throws).
+                        if (App.tbBlockManage.shapeTypeIndexBackup == -1)
+                        {
+                            return;
+                        }
+
                         productionBar.ShapeListBox01.SelectedIndex = App.tbBlockManage.shapeTypeIndexBackup;
                         App.tbBlockManage.shapeTypeIndexBackup = -1;
                     }
