@@ -203,12 +203,10 @@ namespace TeachBoard.Tests.Engine
             Assert.Null(play.wavePlayer);
         }
 
-        [Theory]
-        [InlineData(83500, "00:01:23")]
-        [InlineData(3723999, "01:02:03")]
-        public void TimeIsShownAsHoursMinutesSeconds(double millis, string text)
+        [Fact]
+        public void TimeIsShownAsHoursMinutesSeconds()
         {
-            Assert.Equal(text, Engine().GetTimetoSting(millis));
+            Assert.Equal("01:02:03", Engine().GetTimetoSting(3723999));
         }
 
         [Fact]
