@@ -71,7 +71,13 @@ namespace TeachBoard.Tests.TB3Class
     {
         private readonly string tempFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Temp");
         private readonly string systemFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "System");
-        private byte[] shippedIcon;    // TB3_System's own app.ico, copied beside the tests
+        private readonly byte[] shippedIcon;    // TB3_System's own app.ico, copied beside the tests
+
+        public BaseTests()
+        {
+            string icon = Path.Combine(systemFolder, "app.ico");
+            shippedIcon = File.Exists(icon) ? File.ReadAllBytes(icon) : null;
+        }
 
         public void Dispose()
         {
@@ -110,7 +116,6 @@ namespace TeachBoard.Tests.TB3Class
         {
             Directory.CreateDirectory(Path.Combine(systemFolder, "Data"));
             File.Delete(Path.Combine(systemFolder, "TB3_System.log"));
-            if (File.Exists(Path.Combine(systemFolder, "app.ico"))) shippedIcon = File.ReadAllBytes(Path.Combine(systemFolder, "app.ico"));
             File.WriteAllText(Path.Combine(systemFolder, "ai"), "x");
             File.WriteAllText(Path.Combine(systemFolder, "app.ico"), "x");
             File.WriteAllText(Path.Combine(systemFolder, "Data", "tb3class-test.TB3_IMG"), "ui image");
