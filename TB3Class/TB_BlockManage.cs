@@ -77,7 +77,7 @@ namespace TB3_Class
         public double dpiY;
         public double screenWidth;                  // 画面サイズ（WPF単位）
         public double screenHeight;
-        public int screenOriginalWidth;             // 画面サイズ（ピクセル）
+        public int screenOriginalWidth;             // 保存する画像の画面サイズ（描画データと同じWPF単位）
         public int screenOriginalHeight;
         public int shapeTypeIndexBackup = -1;       // 消しゴム切替前の形状リストのインデックス
         public bool LineEraserMode;                 // 線消去モード
@@ -209,15 +209,15 @@ namespace TB3_Class
             tbSoundPlay = new TB_SoundPlay();
             tbSoundPlay.PlaybackEnded += SoundPlay_PlaybackEnded;
 
-            // The bitmaps are laid out in WPF units at 96 dpi, the coordinates the pen is
-            // recorded in; the capture keeps the screen's pixels.
+            // The bitmaps and the saved image are laid out in WPF units at 96 dpi, the
+            // coordinates the pen is recorded in, so strokes and image match at any scaling.
             System.Drawing.Rectangle bounds = System.Windows.Forms.Screen.PrimaryScreen.Bounds;
-            screenOriginalWidth = bounds.Width;
-            screenOriginalHeight = bounds.Height;
             screenWidth = SystemParameters.PrimaryScreenWidth;
             screenHeight = SystemParameters.PrimaryScreenHeight;
-            dpiX = DPI_DEFAULT * screenOriginalWidth / screenWidth;
-            dpiY = DPI_DEFAULT * screenOriginalHeight / screenHeight;
+            screenOriginalWidth = (int)Math.Round(screenWidth);
+            screenOriginalHeight = (int)Math.Round(screenHeight);
+            dpiX = DPI_DEFAULT * bounds.Width / screenWidth;
+            dpiY = DPI_DEFAULT * bounds.Height / screenHeight;
 
             DispatcherTimer timer = new DispatcherTimer();
             timer.Interval = TimeSpan.FromMilliseconds(DRAW_UPDATE_MILLIS);
@@ -246,9 +246,16 @@ namespace TB3_Class
                         if (kind == 1)
                         {
                             // A plain screen copy leaves out layered windows, so this overlay is
-                            // not in the picture.
+                            // not in the picture. The screen's pixels are scaled to WPF units.
                             System.Drawing.Rectangle bounds = System.Windows.Forms.Screen.PrimaryScreen.Bounds;
-                            graphics.CopyFromScreen(bounds.X, bounds.Y, 0, 0, capture.Size);
+                            using (System.Drawing.Bitmap screen = new System.Drawing.Bitmap(bounds.Width, bounds.Height))
+                            {
+                                using (System.Drawing.Graphics screenGraphics = System.Drawing.Graphics.FromImage(screen))
+                                {
+                                    screenGraphics.CopyFromScreen(bounds.X, bounds.Y, 0, 0, screen.Size);
+                                }
+                                graphics.DrawImage(screen, 0, 0, capture.Width, capture.Height);
+                            }
                         }
                         else
                         {
@@ -553,6 +560,7 @@ namespace TB3_Class
             {
                 tbSoundRec.Stop();
                 recordingStopwatch.Stop();
+                tbDrawing.drawAbort = false;
                 tbDrawing.Save(blockDataStorePath + "DD", dpiX, dpiY);
                 recordingBusy = false;
                 TimeTextClear();
@@ -567,8 +575,10 @@ namespace TB3_Class
         {
             if (recordingBusy)
             {
-                // Monitoring only: the sound file stays open, and the draw log's clock stops.
+                // Monitoring only: the sound file stays open, and the draw log's clock stops and is
+                // not restarted by pointer moves until Resume.
                 tbSoundRec.Rec(false);
+                tbDrawing.drawAbort = true;
                 tbDrawing.drawDataRecordTimer.Stop();
                 recordingStopwatch.Stop();
             }
@@ -587,6 +597,7 @@ namespace TB3_Class
             if (recordingBusy)
             {
                 tbSoundRec.Rec(true);
+                tbDrawing.drawAbort = false;
                 tbDrawing.drawDataRecordTimer.Start();
                 recordingStopwatch.Start();
             }

@@ -152,6 +152,8 @@ namespace TB3_System {
                         return false;
                     }
                 }
+                // The new image starts unrotated, as on a drop.
+                rotate = System.Drawing.RotateFlipType.RotateNoneFlipNone;
 
                 //画像データキャプチャ
                 if(!App.tbBlockManage.ScreenCapture(5, Colors.White, true, false)) {
@@ -680,6 +682,8 @@ namespace TB3_System {
             productionBar.LevelMeter.Value = 0;
             productionBar.FixStartPoint_Label.Content = "00:00:00";
             productionBar.FixEndPoint_Label.Content = "00:00:00";
+            App.tbBlockManage.tbBlockEdit.fixStartPoint = 0;
+            App.tbBlockManage.tbBlockEdit.fixEndPoint = 0;
             // A block import plays with the second argument true; a normal preview does not.
             if(BlockImpoert) {
                 if(!App.tbBlockManage.Play(0, true)) {
@@ -888,8 +892,6 @@ namespace TB3_System {
                 if(!(App.tbBlockManage.blockDataIndex > 1)) {
                     return;
                 }
-                App.tbBlockManage.blockDataIndex--;
-                PresenModeBlockMoveButtonEnabledStatusCheck();
             }
             //次のブロック移動の場合
             else {
@@ -898,8 +900,6 @@ namespace TB3_System {
                 if(App.tbBlockManage.blockDataIndex == tbDecode.sequenceDataList.Count / 4) {
                     return;
                 }
-                App.tbBlockManage.blockDataIndex++;
-                PresenModeBlockMoveButtonEnabledStatusCheck();
             }
 
             //対象のブロックフォルダから背景画像、音声ファイル、描画データを「プレゼン編集フォルダー」にコピーする
@@ -917,6 +917,9 @@ namespace TB3_System {
                 StopProcessing();
                 App.tbBase.presenModeBlockMoveCheck = false;
             }
+            // The block number changes after the take is saved, so it is saved under its own block.
+            App.tbBlockManage.blockDataIndex += senderName.Equals("Button159") ? -1 : 1;
+            PresenModeBlockMoveButtonEnabledStatusCheck();
 
             App.tbBlockManage.tbDrawing.DrawLayerAllClear(false); // 画像データをクリア 描画データはクリアしない
 

@@ -221,6 +221,11 @@ namespace TB3_System
             this.Height = App.tbBlockManage.screenHeight;
 
             ProductionBarInitialize();
+            // ペンを制作バーの図形・太さ・色にそろえる（StopProcessing の終わりと同じ）
+            int penShapeIndex = DrawingShapeTable[productionBar.ShapeListBox01.SelectedIndex];
+            App.tbBlockManage.tbDrawing.shapeTypeIndex = (byte)penShapeIndex;
+            App.tbBlockManage.tbDrawing.tbPen.PenSizeChange(PenCanvas, penShapeIndex, DrawingSizeTable[productionBar.PenSizeListBox.SelectedIndex]);
+            App.tbBlockManage.tbDrawing.tbPen.PenColorChange(DrawingColorTable[productionBar.PenColorListBox.SelectedIndex]);
             productionBar.WindowState = WindowState.Maximized;
             productionBar.Show();
         }
