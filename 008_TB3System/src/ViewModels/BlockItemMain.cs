@@ -11,6 +11,7 @@ namespace TB3_System.ViewModels
     using TB3_Class;
     using TeachBoard.Common.Drawing;
     using TeachBoard.Decode;
+    using TeachBoardEditor.ViewModel;
 
     /// <summary>
     /// View model for one saved drawing block, built once from a TBOBlockReader and holding frozen

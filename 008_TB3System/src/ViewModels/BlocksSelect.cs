@@ -10,6 +10,7 @@ namespace TB3_System.ViewModels
     using System.Windows.Data;
 
     using LORSARIX;
+    using TeachBoardEditor.ViewModel;
 
     /// <summary>
     /// Loads every block under a folder on a background task and reports progress through LoadItems

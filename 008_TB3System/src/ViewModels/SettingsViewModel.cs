@@ -8,6 +8,7 @@ using System.Windows.Media;
 using TB3_System.Models;
 
 using TB3_Class;
+using TeachBoardEditor.ViewModel;
 using TB3_System.Properties;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;

@@ -6,6 +6,7 @@ namespace TB3_System.ViewModels
     using System.Windows.Input;
 
     using TB3_System.Models;
+    using TeachBoardEditor.ViewModel;
 
     /// <summary>
     /// Runs the update dialog by itself, since UpdateWindow only hands it CloseAction: check (unless

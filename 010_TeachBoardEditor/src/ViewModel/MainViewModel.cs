@@ -15,6 +15,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 
 using TB3_Class;
+using TB3_System.ViewModels;
 using TeachBoard.Data;
 using TeachBoard.Encode;
 using TeachBoardEditor.Model;

@@ -3,7 +3,7 @@ using System;
 namespace TeachBoard.Encode
 {
     /// <summary>Exception for TeachBoard Encoding.</summary>
-    public class TeachBoardEncodeException : Exception
+    class TeachBoardEncodeException : Exception
     {
         /// <summary>
         /// These mirror the base Exception constructors. The inner overload keeps the original

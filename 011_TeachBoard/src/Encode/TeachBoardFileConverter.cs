@@ -29,7 +29,7 @@ namespace TeachBoard.Encode
         private bool disposed;
 
         /// <summary>
-        /// ファイルのエディション。SchoolSet(エディション"04","05")のファイルはループ・スピード再生情報(lpf, qsf)を持ちます。
+        /// 파일의 에디션. SchoolSet(에디션 "04","05") 파일은 반복·속도 재생 정보(lpf, qsf)를 가집니다.
         /// </summary>
         public enum SystemEditionTypes
         {
@@ -208,7 +208,7 @@ namespace TeachBoard.Encode
                 }
             }).ContinueWith(t =>
             {
-                // A failed encoding task is reported as Failure, not as Complete.
+                // 인코딩 작업이 실패하면 Complete가 아닌 Failure로 알립니다.
                 if (t.IsFaulted)
                 {
                     Console.WriteLine("Encoding Failed..." + t.Exception.GetBaseException().Message);

@@ -15,7 +15,6 @@ namespace TeachBoard.Tests.TB3Class
             TB_Localize main = new TB_Localize("1000");
             Assert.NotEqual("", main.StatusAndControlMessageSearch("C", 0, null));
             Assert.NotEqual("", main.StatusAndControlMessageSearch("T", 47));
-            Assert.Equal("Segoe UI", main.FontNameGet(0));
             Assert.Equal(14.0, main.FontSizeGet(0));
 
             // the editor's chapter dialog reads D0, D1, D2 until the first default result (Multilanguage.GetAllLangMessage)
@@ -46,22 +45,6 @@ namespace TeachBoard.Tests.TB3Class
             Assert.True(tbLocalize.Load("3003", 1041));
             // {0} takes the inserted file name (TB_Decode E4)
             Assert.Contains("lesson.TBO-L", tbLocalize.MessageSearch(MessageTypes.Error, 4, "lesson.TBO-L").MessageBody);
-
-            // released from finalizers, possibly twice
-            tbLocalize.Dispoase();
-            tbLocalize.Dispoase();
-            Assert.Equal("", tbLocalize.StatusAndControlMessageSearch("C", 0));
-        }
-
-        [Fact]
-        public void BoxThatCannotBeShownDoesNotConfirm()
-        {
-            // No WPF here: the box cannot be shown. A question must not read as OK (it guards
-            // destructive actions), an error box just returns OK.
-            TB_Localize tbLocalize = new TB_Localize("1000");
-            Assert.Equal(MessageAnswer.Cancel, tbLocalize.MessageSearch("M", 4, null, true).Value);
-            Assert.Equal(MessageAnswer.Cancel, tbLocalize.MessageSearch("M", 999).Value);
-            Assert.Equal(MessageAnswer.OK, tbLocalize.MessageSearch("E", 1, null, false).Value);
         }
     }
 

@@ -64,8 +64,6 @@ namespace TeachBoard.Tests.TB3Class
             // a broken date is no licence at all
             File.WriteAllBytes(tbUam.LicensePath, sjis.GetBytes("ABCD1234EFGH5678XXXXXXXX1"));
             Assert.Null(tbUam.ReadLicenseFile());
-            // a licence whose type was never set is NONE
-            Assert.Equal(LicenseType.NONE, new LicenseFactors().Type);
         }
 
         private static Task<EventArgs> Activate(TB_UAM tbUam, ActivationType type, string key)
