@@ -73,9 +73,9 @@ namespace TeachBoard.Tests.Library
 
         /// <summary>
         /// Encodes block 100 (jpg + pmd + wav, chapter "Intro") and pause block 301 (jpg + pmd +
-        /// mp3) with password "abc", as the editor does, and returns the completion.
+        /// mp3) with password "abc" (or the one given), as the editor does, and returns the completion.
         /// </summary>
-        public EncodeCompletionEventArgs Encode(List<EncodeState> states = null, bool missingSound = false)
+        public EncodeCompletionEventArgs Encode(List<EncodeState> states = null, bool missingSound = false, string password = "abc")
         {
             string a = Write("a.jpg", JpegA), ap = Write("a.pmd", PmdA), aw = Write("a.wav", WavA);
             string b = Write("b.jpg", JpegB), bp = Write("b.pmd", PmdB), bm = Write("b.mp3", Mp3B);
@@ -83,7 +83,7 @@ namespace TeachBoard.Tests.Library
 
             return WithUiContext(pump =>
             {
-                using (var conv = new TeachBoardFileConverter(Path.Combine(Dir, "lesson"), ConvertType.TBOLN, "abc"))
+                using (var conv = new TeachBoardFileConverter(Path.Combine(Dir, "lesson"), ConvertType.TBOLN, password))
                 {
                     conv.AddResource(a, ap, aw, "Intro");
                     conv.AddResource(b, bp, bm, "", true);
