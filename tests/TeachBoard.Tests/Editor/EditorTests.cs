@@ -135,6 +135,7 @@ namespace TeachBoard.Tests.Editor
                             Thread.Sleep(300);
                         }
                         // reported once per block, not once per file
+                        Assert.True(WaitFor(() => deleted >= round));
                         Assert.Equal(round, deleted);
                         Assert.Equal(round, created.Count);
                     }
