@@ -21,11 +21,11 @@ namespace TB3_Class {
             try {
                 // Each setting lives in its own subkey under "Software\<key>", and the value name
                 // records the stored type. Read must use the same name, or it finds nothing.
-                RegistryKey registryKey = Registry.CurrentUser.CreateSubKey("Software\\" + tbRegistryKey + subKey);
-                // CreateSubKey opens the key if it already exists, so saving again overwrites the
-                // previous value.
-                registryKey.SetValue("string", value);
-                registryKey.Close();
+                using (RegistryKey registryKey = Registry.CurrentUser.CreateSubKey("Software\\" + tbRegistryKey + subKey)) {
+                    // CreateSubKey opens the key if it already exists, so saving again overwrites the
+                    // previous value.
+                    registryKey.SetValue("string", value);
+                }
             } catch (Exception) {
                 // flag only decides whether the localized message is shown. The method returns
                 // false on failure either way.
@@ -38,9 +38,9 @@ namespace TB3_Class {
         }
         private bool SettingDataRegistryWrite(bool flag, string subKey, string[] value) {
             try {
-                RegistryKey registryKey = Registry.CurrentUser.CreateSubKey("Software\\" + tbRegistryKey + subKey);
-                registryKey.SetValue("StringArray", value);
-                registryKey.Close();
+                using (RegistryKey registryKey = Registry.CurrentUser.CreateSubKey("Software\\" + tbRegistryKey + subKey)) {
+                    registryKey.SetValue("StringArray", value);
+                }
             } catch (Exception) {
                 if (flag) {
                     tbLocalize.MessageSearch("E", 1, null, false);
@@ -64,9 +64,9 @@ namespace TB3_Class {
         }
         private bool SettingDataRegistryWrite(bool flag, string subKey, byte[] value) {
             try {
-                RegistryKey registryKey = Registry.CurrentUser.CreateSubKey("Software\\" + tbRegistryKey + subKey);
-                registryKey.SetValue("Bytes", value);
-                registryKey.Close();
+                using (RegistryKey registryKey = Registry.CurrentUser.CreateSubKey("Software\\" + tbRegistryKey + subKey)) {
+                    registryKey.SetValue("Bytes", value);
+                }
             } catch (Exception) {
                 if (flag) {
                     tbLocalize.MessageSearch("E", 1, null, false);

@@ -13,7 +13,7 @@ namespace TB3_Class
     public class MyThread
     {
         public ManualResetEvent mre;
-        public void MyThread2()
+        public MyThread()
         {
             mre = new ManualResetEvent(false);
 
@@ -140,9 +140,10 @@ namespace TB3_Class
         /// </summary>
         ~TB_SoundRec()
         {
-            // Stop waits through the message loop, so this finalizer depends on running where
-            // DoEvents can complete the stop.
-            Stop();
+            // Stop waits through the message loop, which the finalizer thread does not run, so the
+            // stop is only requested here.
+            IsRecording = false;
+            waveCapture?.StopRecording();
             tbLocalize.Dispoase();
         }
 

@@ -208,11 +208,13 @@ namespace TB3_Class
 				webReq.Credentials = CredentialCache.DefaultNetworkCredentials;
 
 				//HttpWebResponseを取得
-				System.Net.HttpWebResponse res =
-					(System.Net.HttpWebResponse)webReq.GetResponse();
-				if (res.StatusCode == System.Net.HttpStatusCode.OK)
+				using (System.Net.HttpWebResponse res =
+					(System.Net.HttpWebResponse)webReq.GetResponse())
 				{
-					return true;
+					if (res.StatusCode == System.Net.HttpStatusCode.OK)
+					{
+						return true;
+					}
 				}
 				return false;
 			}
@@ -252,11 +254,13 @@ namespace TB3_Class
 				webReq.Credentials = CredentialCache.DefaultNetworkCredentials;
 
 				//HttpWebResponseを取得
-				System.Net.HttpWebResponse res =
-					(System.Net.HttpWebResponse)webReq.GetResponse();
-				if (res.StatusCode == System.Net.HttpStatusCode.OK)
+				using (System.Net.HttpWebResponse res =
+					(System.Net.HttpWebResponse)webReq.GetResponse())
 				{
-					return true;
+					if (res.StatusCode == System.Net.HttpStatusCode.OK)
+					{
+						return true;
+					}
 				}
 				return false;
 			}

@@ -107,6 +107,21 @@ namespace TeachBoard.Tests.TB3Class
         }
 
         [Fact]
+        public void ServerChecksReleaseTheirConnections()
+        {
+            using (LicenseServer server = new LicenseServer())
+            {
+                Environment.SetEnvironmentVariable("TB_LICENSE_SERVER", server.BaseUrl);
+                // more checks than the two connections a server gets: each must give its connection back
+                for (int i = 0; i < 3; i++)
+                {
+                    Assert.True(TB_UAM.NetworkConnection());
+                    Assert.True(NewUam().NetworkConnection(ActivationType.Confirm));
+                }
+            }
+        }
+
+        [Fact]
         public async Task ActivationWithoutServerEndsInFailure()
         {
             // nothing listens on this port
