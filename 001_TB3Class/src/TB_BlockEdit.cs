@@ -184,8 +184,8 @@ namespace TB3_Class
                             break;
                         else
                         {
-                            // 飛ばしてcontinue
-                            binaryReader.BaseStream.Position += tagData.sizeOfFmtData;
+                            // 飛ばしてcontinue（奇数サイズのチャンクはパディングの1バイトも飛ばす）
+                            binaryReader.BaseStream.Position += tagData.sizeOfFmtData + (tagData.sizeOfFmtData & 1);
                         }
                     }
 
@@ -195,8 +195,8 @@ namespace TB3_Class
 
                     // 音声データ取得
                     int nSampleCount = (int)((Int64)waveFileHeader.sizeOfData / (waveFileHeader.bitsPerSample / 8));
-                    // Anything other than 16 bits is read as single bytes. Each sample is then one
-                    // byte, matching nSampleCount.
+                    // Anything other than 16 bits is read as single bytes, all sizeOfData of them,
+                    // so 24- and 32-bit samples are kept whole.
                     if (is16bitsPerSample())
                     {
                         wave16bitData = new Int16[nSampleCount];
@@ -208,7 +208,7 @@ namespace TB3_Class
                     else
                     {
                         wave8bitData = new byte[nSampleCount];
-                        wave8bitData = binaryReader.ReadBytes(nSampleCount);
+                        wave8bitData = binaryReader.ReadBytes((int)waveFileHeader.sizeOfData);
                     }
 
                     binaryReader.Close();
@@ -542,11 +542,11 @@ namespace TB3_Class
         // 引数: 挿入先 DrawData.WAVファイル, 挿入元 DrawData.WAVファイル, 出力先のファイル名
         public Boolean DrawDataCombine(string inputFileName, string combineFileName, string outputFileName)
         {
-            // Only the first decimal digit of fixStartPoint counts, scaled to hundredths: 2.57
-            // gives (int)5.7 = 5, then 50.
-            int nDotPos = (int)((fixStartPointProperty - System.Math.Truncate(fixStartPointProperty)) * 10) * 10;
+            // The fraction of fixStartPoint in hundredths, rounded so that 2.57 (0.5699... in
+            // binary) gives 57.
+            int nDotPos = (int)System.Math.Round((fixStartPointProperty - System.Math.Truncate(fixStartPointProperty)) * 100);
             // Byte offset into the drawing data: each 1/100-second slot is 3 values of 4 bytes.
-            // Example: fixStartPoint 2.5 gives nDotPos 50, slot 250, offset 250*12 = 3000 bytes.
+            // Example: fixStartPoint 2.57 gives nDotPos 57, slot 257, offset 257*12 = 3084 bytes.
             int nTimePos = ((int)fixStartPointProperty * 100 + nDotPos) * 4 * 3;
 
             var binaryReader = new BinaryReader(File.OpenRead(inputFileName));
@@ -602,7 +602,6 @@ namespace TB3_Class
                     binaryReader.Dispose();
                     binaryWriter.Close();
                     binaryWriter.Dispose();
-                    File.Delete(combineFileName);
                     File.Delete(outputFileName);
 
                     // 「E19:DrawData処理中にエラーが発生しました」
@@ -640,8 +639,8 @@ namespace TB3_Class
                     if (fixStartPoint > 0)
                     {
                         // Here fixStartPoint is taken in milliseconds: one 10 ms slot holds 12
-                        // bytes. Example: 2500 ms gives 250 slots, so 3000 bytes.
-                        FRONT_POSITION = (int)(fixStartPoint / 10 * 3 * 4);
+                        // bytes. Example: 2505 ms gives 250 whole slots, so 3000 bytes.
+                        FRONT_POSITION = (int)(fixStartPoint / 10) * 3 * 4;
                         FRONT_PART_BUFFER = FRONT_PART_BUFFER.Concat(baseReader.ReadBytes(FRONT_POSITION)).ToArray();
                         // One 12-byte slot of zeros is added after the front part, so the edited
                         // block is set off from the base data.
@@ -650,7 +649,7 @@ namespace TB3_Class
 
                     // Offset where the base data resumes after the replaced range, in the same 12
                     // bytes per 10 ms.
-                    BACK_POSITION = (int)((fixEndPoint / 10) * 3 * 4);
+                    BACK_POSITION = (int)(fixEndPoint / 10) * 3 * 4;
                     // This is compared with the whole file length, count included. If the end
                     // point is past the data, no back part is written.
                     if (BACK_POSITION < baseMemory.Length)
@@ -713,7 +712,7 @@ namespace TB3_Class
                     baseReader.ReadInt32();
                     if (fixStartPoint > 0)
                     {
-                        FRONT_POSITION = (int)(fixStartPoint / 10 * 3 * 4);
+                        FRONT_POSITION = (int)(fixStartPoint / 10) * 3 * 4;
                         FRONT_PART_BUFFER = FRONT_PART_BUFFER.Concat(baseReader.ReadBytes(FRONT_POSITION)).ToArray();
                         FRONT_PART_BUFFER = FRONT_PART_BUFFER.Concat(new byte[12]).ToArray();
                     }
@@ -882,6 +881,9 @@ Int16[] sdst;
             // Byte offset of the start point in the audio data. Example: 2.0 s at 88200 bytes/s
             // gives 176400 bytes.
             nTimePos = (uint)(fixStartPointProperty * getBytesPerSec()) + nTimeDot;
+            // Rounded down to a whole sample block, so the cut never splits a sample or a channel
+            // pair.
+            nTimePos -= nTimePos % getBlockAlign();
 
  
             if (WaveFileLoad(combineFileName))
@@ -986,9 +988,13 @@ Int16[] sdst;
                     uint nTimeDot = (uint)(fixStartPointProperty - Math.Truncate(fixStartPointProperty)) 
                                             * (getBytesPerSec() / 100);
                     uint nTimePos = (uint)(fixStartPointProperty * getBytesPerSec()) + nTimeDot;
+                    // Both points are rounded down to a whole sample block, so neither the
+                    // inserted data nor the rest of the input is shifted off the samples.
+                    nTimePos -= nTimePos % getBlockAlign();
                     // nEndPos equals nTimePos, so all input data after the start point is kept
                     // after the inserted data.
                     uint nEndPos = (uint)(fixStartPointProperty * getBytesPerSec()) + nTimeDot;
+                    nEndPos -= nEndPos % getBlockAlign();
 
                     // Array length in samples: the front samples, the inserted samples, and the
                     // input samples from the end point on.

@@ -33,6 +33,11 @@ namespace TeachBoard.Tests.TB3Class
             {
                 BitConverter.GetBytes((short)i).CopyTo(data, i * 2);
             }
+            return WriteWav(fileName, data, format);
+        }
+
+        private byte[] WriteWav(string fileName, byte[] data, WaveFormat format)
+        {
             using (WaveFileWriter writer = new WaveFileWriter(path + fileName, format))
             {
                 writer.Write(data, 0, data.Length);
@@ -124,6 +129,103 @@ namespace TeachBoard.Tests.TB3Class
 
             Assert.False(tbBlockEdit.WaveFileConcatenate(path + "VD2.WAV", new[] { path + "VD1.WAV", path + "VD.WAV" }));
             Assert.False(File.Exists(path + "VD2.WAV"));
+        }
+
+        // base DD3 of 8 s and an edit DD of 1 s; the base is cut at whole 10 ms slots
+        [Theory]
+        [InlineData(2005, 5005)]    // replace
+        [InlineData(2005, 2005)]    // insert
+        public void DrawDataReplaceAndInsertCutAtWholeSlots(double start, double end)
+        {
+            WritePmd("DD3.PMD", 800);
+            WritePmd("DD.PMD", 100);
+            TB_BlockEdit tbBlockEdit = new TB_BlockEdit();
+            tbBlockEdit.fixStartPoint = start;
+            tbBlockEdit.fixEndPoint = end;
+
+            Assert.True(tbBlockEdit.DrawDataReplace(path + "DD3.PMD", path + "DD.PMD", path + "DDC.PMD"));
+
+            byte[] baseData = File.ReadAllBytes(path + "DD3.PMD").Skip(4).ToArray();
+            byte[] expected = baseData.Take(200 * 12).Concat(new byte[12])
+                .Concat(File.ReadAllBytes(path + "DD.PMD").Skip(4)).Concat(new byte[12])
+                .Concat(baseData.Skip((int)(end / 10) * 12)).ToArray();
+            Assert.Equal(expected, File.ReadAllBytes(path + "DDC.PMD").Skip(4).ToArray());
+        }
+
+        // the input's slots before the start second, then all of the combine file
+        [Theory]
+        [InlineData(2.3, 230)]
+        [InlineData(2.57, 257)]
+        public void DrawDataCombineCutsAtTheStartSecond(double start, int slots)
+        {
+            WritePmd("DD3.PMD", 800);
+            WritePmd("DD.PMD", 100);
+            TB_BlockEdit tbBlockEdit = new TB_BlockEdit();
+            tbBlockEdit.fixStartPoint = start;
+
+            Assert.True(tbBlockEdit.DrawDataCombine(path + "DD3.PMD", path + "DD.PMD", path + "DDC.PMD"));
+            Assert.Equal(Enumerable.Range(0, slots).Concat(Enumerable.Range(0, 100)).ToArray(), PmdX(path + "DDC.PMD"));
+        }
+
+        [Fact]
+        public void DrawDataCombineFailureKeepsTheCombineFile()
+        {
+            // a combine file too short to hold its count
+            WritePmd("DD3.PMD", 800);
+            File.WriteAllBytes(path + "DD.PMD", new byte[2]);
+            TB_BlockEdit tbBlockEdit = new TB_BlockEdit();
+            tbBlockEdit.fixStartPoint = 2.0;
+
+            Assert.False(tbBlockEdit.DrawDataCombine(path + "DD3.PMD", path + "DD.PMD", path + "DDC.PMD"));
+            Assert.True(File.Exists(path + "DD.PMD"));
+            Assert.False(File.Exists(path + "DDC.PMD"));
+        }
+
+        [Theory]
+        [InlineData(24)]
+        [InlineData(32)]
+        public void WaveFileLoadAndSaveKeepAllSamplesOfWideFormats(int bits)
+        {
+            byte[] voice = new byte[44100 * bits / 8];
+            new Random(bits).NextBytes(voice);
+            WriteWav("VD.WAV", voice, new WaveFormat(44100, bits, 1));
+            TB_BlockEdit tbBlockEdit = new TB_BlockEdit();
+
+            Assert.True(tbBlockEdit.WaveFileLoad(path + "VD.WAV"));
+            Assert.True(tbBlockEdit.WavFileSave(path + "VD1.WAV"));
+            Assert.Equal(voice, WavData(path + "VD1.WAV"));
+        }
+
+        // start 2.005 s: 176841 bytes into 44.1 kHz mono, 353682 into stereo; the cut falls on the
+        // sample before
+        [Theory]
+        [InlineData(1)]
+        [InlineData(2)]
+        public void WaveDataCombineCutsAtAWholeSample(int channels)
+        {
+            byte[] voice = WriteWav("VD3.WAV", 4000, new WaveFormat(44100, channels));
+            byte[] combine = WriteWav("VD.WAV", voice.Take(88200 * channels).Select(b => (byte)~b).ToArray(), new WaveFormat(44100, channels));
+            TB_BlockEdit tbBlockEdit = new TB_BlockEdit();
+            tbBlockEdit.fixStartPoint = 2.005;
+
+            Assert.True(tbBlockEdit.WaveDataCombine(path + "VD3.WAV", path + "VD.WAV", path + "VDC.WAV"));
+            int cut = 88420 * 2 * channels;
+            Assert.Equal(voice.Take(cut).Concat(combine).ToArray(), WavData(path + "VDC.WAV"));
+        }
+
+        [Theory]
+        [InlineData(1)]
+        [InlineData(2)]
+        public void WaveDataInsertCutsAtAWholeSample(int channels)
+        {
+            byte[] voice = WriteWav("VD3.WAV", 4000, new WaveFormat(44100, channels));
+            byte[] insert = WriteWav("VD.WAV", voice.Take(88200 * channels).Select(b => (byte)~b).ToArray(), new WaveFormat(44100, channels));
+            TB_BlockEdit tbBlockEdit = new TB_BlockEdit();
+            tbBlockEdit.fixStartPoint = 2.005;
+
+            Assert.True(tbBlockEdit.WaveDataInsert(path + "VD3.WAV", path + "VD.WAV", path + "VDC.WAV"));
+            int cut = 88420 * 2 * channels;
+            Assert.Equal(voice.Take(cut).Concat(insert).Concat(voice.Skip(cut)).ToArray(), WavData(path + "VDC.WAV"));
         }
 
         [Fact]
