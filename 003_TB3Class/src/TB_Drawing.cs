@@ -304,6 +304,7 @@ namespace TB3_Class
             if(drawDataRecordTimer != null)
             {
                 drawDataRecordTimer.Reset();
+                stackTimer = 0;
             }
         }
 
@@ -420,6 +421,8 @@ namespace TB3_Class
                             endIndex = drawDataList.Count - 1;
                             break;
                         }
+                        // Until a record past end is found, removal runs to the last record.
+                        endIndex = drawDataList.Count - 1;
                         targetTime = end;
                     }
                     else if (targetTime == end)
@@ -702,7 +705,7 @@ namespace TB3_Class
 
                                     if (drawDataList[saveIndex].allClear)
                                     {
-                                        saveDrawFlag = DrawFlagSearch(drawDataList[saveIndex].shapeTypeSelectIndex, 0, 0, 0, 2);
+                                        saveDrawFlag = drawFlagTable[11, 0, 0, 0, 2];
                                     }
                                     else if (drawDataList[saveIndex].shapeTypeSelectIndex == 8 || drawDataList[saveIndex].shapeTypeSelectIndex == 9)
                                     {

@@ -376,6 +376,8 @@ namespace TB3_Class
                         {
                             try
                             {
+                                // A short file is a read error; the table is left unchanged.
+                                if (mpenSizeStream.Length < 17) throw new EndOfStreamException();
                                 for (int i = 0; i < 17; i++)
                                 {
                                     widthProperty[i] = (byte)mpenSizeStream.ReadByte();
@@ -458,6 +460,7 @@ namespace TB3_Class
                         {
                             try
                             {
+                                if (mpenColorStream.Length < 28) throw new EndOfStreamException();
                                 for (int i = 0; i < 7; i++)
                                 {
                                     // Color is a struct, but array elements are variables, so
@@ -520,28 +523,30 @@ namespace TB3_Class
         public void PenSizeChange(InkCanvas inkCanvas, int shapeTypeSelectIndex, int penSizeSelectIndex)
         {
             DrawingAttributes penNewDrawingAttribute = recDrawLayerDrawingAttributes;
+            // The eraser entries start at 6 in the 0x02 table and at 10 in the other.
+            int eraserEntry = penDataVersionProperty == 0x02 ? 6 : 10;
 
             switch (shapeTypeSelectIndex)
             {
-                // The dot eraser uses width entries 6 and 7, which give 31 by 19 with the 0x02
-                // table.
+                // The dot eraser uses the first two eraser entries, which give 31 by 19 in both
+                // tables.
                 case 8: //Rectangle Dot Eraser
                     penNewDrawingAttribute.StylusTip = StylusTip.Rectangle;
 
-                    inkCanvas.EraserShape = new RectangleStylusShape(widthProperty[6], widthProperty[7]);
+                    inkCanvas.EraserShape = new RectangleStylusShape(widthProperty[eraserEntry], widthProperty[eraserEntry + 1]);
                     break;
                 case 9: //Rectangle Large Eraser
                     penNewDrawingAttribute.StylusTip = StylusTip.Rectangle;
 
-                    inkCanvas.EraserShape = new RectangleStylusShape(widthProperty[8], widthProperty[9]);
+                    inkCanvas.EraserShape = new RectangleStylusShape(widthProperty[eraserEntry + 2], widthProperty[eraserEntry + 3]);
                     break;
                 // The small eraser is square. For example, with version 0x02 and size index 2,
-                // entry 12 makes it 16 by 16. A size index outside 0 to 2 falls outside the 10 to
-                // 12 range used by the 0x02 table.
+                // entry 12 makes it 16 by 16. A size index outside 0 to 2 falls outside the three
+                // small eraser entries.
                 case 10: //Rectangle Small Eraser
                     penNewDrawingAttribute.StylusTip = StylusTip.Rectangle;
 
-                    inkCanvas.EraserShape = new RectangleStylusShape(widthProperty[10 + penSizeSelectIndex], widthProperty[10 + penSizeSelectIndex]);
+                    inkCanvas.EraserShape = new RectangleStylusShape(widthProperty[eraserEntry + 4 + penSizeSelectIndex], widthProperty[eraserEntry + 4 + penSizeSelectIndex]);
                     break;
                 default:    //Pen
                     break;

@@ -28,7 +28,6 @@ namespace TB3_Class
 
         ~TB_Sequence()
         {
-            sequenceDataList.Clear();
             sequenceDataList = null;
             tbLocalize.Dispoase();
         }

@@ -172,9 +172,9 @@ namespace TB3_Class {
                             using (StreamWriter streamWriter = new StreamWriter(contentsStream, Encoding.GetEncoding("shift_jis"))) {
                     try {
                         headerStream.BaseStream.Seek(sequenceDataPosition, System.IO.SeekOrigin.Begin);
-                        char[] bytedata = new char[dataSize];
-                        headerStream.Read(bytedata, 0, dataSize - 1);
-                        streamWriter.Write(bytedata, 0, dataSize - 1);
+                        byte[] bytedata = new byte[dataSize - 1];
+                        headerStream.BaseStream.Read(bytedata, 0, dataSize - 1);
+                        streamWriter.Write(headerStream.CurrentEncoding.GetString(bytedata));
 
                     } catch (Exception) {
                         tbLocalize.MessageSearch("E", 2, null);
@@ -196,7 +196,7 @@ namespace TB3_Class {
             sequenceDataListProperty = new List<string>();
             tbSequence = new TB_Sequence(sequenceDataListProperty);
             if (flag == 0 & extractFlag == true) {
-                File.Copy(workPath + "Init.CLD", blockDataStorePath + "Init.CLD");
+                File.Copy(workPath + "Init.CLD", blockDataStorePath + "Init.CLD", true);
             }
             if (!tbSequence.SequenceFileLoad(workPath + "Init.CLD")) {
                 return false;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using Microsoft.Win32;
 using TB3_Class;
@@ -41,6 +42,17 @@ namespace TeachBoard.Tests.TB3Class
             List<string> loaded = new List<string>();
             Assert.True(new TB_Sequence(loaded).SequenceFileLoad(fileName));
             Assert.Equal(Block, loaded);
+        }
+
+        // The list is the caller's; the finalizer, run here directly, leaves it as it is
+        [Fact]
+        public void FinalizerLeavesTheCallersList()
+        {
+            List<string> list = new List<string>(Block);
+            TB_Sequence tbSequence = new TB_Sequence(list);
+            typeof(TB_Sequence).GetMethod("Finalize", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly).Invoke(tbSequence, null);
+            GC.SuppressFinalize(tbSequence);
+            Assert.Equal(Block, list);
         }
 
         [Fact]
