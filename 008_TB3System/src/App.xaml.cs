@@ -84,6 +84,8 @@ namespace TB3_System
     public static bool StartInstance()
     {
       // Mutexオブジェクトを作成する
+      if (_instanceMutex != null)
+        _instanceMutex.Close();
       _instanceMutex = new System.Threading.Mutex(true, MyApplicationKey);
 
       // StartInstance returns true when another copy already owns the mutex, meaning this copy
@@ -97,8 +99,7 @@ namespace TB3_System
       catch (System.Threading.AbandonedMutexException)
       {
         // An abandoned mutex means the previous owner exited without releasing it; this copy now
-        // holds it, so it is released and closed and startup continues as a first instance.
-        KillInstance(0);
+        // holds it, so it keeps it and startup continues as a first instance.
         return false;
       }
       catch (Exception)

@@ -251,7 +251,7 @@ namespace TB3_System.LORSARIX
                 return false;
 
             extension = Path.GetExtension(dwpath).ToLower();
-            if (TB_DEXTENSION.Contains(extension) == false)
+            if (TB_DEXTENSION.Equals(extension) == false)
                 return false;
 
             extension = Path.GetExtension(aupath).ToLower();
@@ -324,11 +324,14 @@ namespace TB3_System.LORSARIX
 
         /// <summary>
         /// Each 12-byte record stands for 10 ms after a 4-byte header. For example, a 124-byte file
-        /// gives (124-4)/12 = 10 records, which is 100 ms.
+        /// gives (124-4)/12 = 10 records, which is 100 ms. It is 0 when no valid path is set or the
+        /// file has since gone.
         /// </summary>
         public int GetDrawingTime()
         {
-            return ((GetDrawingData().Length - 4) / 12) * 10;
+            byte[] drawdata = GetDrawingData();
+            if (drawdata == null) return 0;
+            return ((drawdata.Length - 4) / 12) * 10;
         }
 
         /// <summary>
@@ -411,15 +414,15 @@ namespace TB3_System.LORSARIX
                 // prefix first, then the drawing prefix, then the sound prefix.
                 if (fname.StartsWith(TBBlock.CDATA_BGHEADER))
                 {
-                    fname = fname.Replace(TBBlock.CDATA_BGHEADER, "");
+                    fname = fname.Substring(TBBlock.CDATA_BGHEADER.Length);
                 }
                 else if (fname.StartsWith(TBBlock.CDATA_MDHEADER))
                 {
-                    fname = fname.Replace(TBBlock.CDATA_MDHEADER, "");
+                    fname = fname.Substring(TBBlock.CDATA_MDHEADER.Length);
                 }
                 else if (fname.StartsWith(TBBlock.CDATA_RSHEADER))
                 {
-                    fname = fname.Replace(TBBlock.CDATA_RSHEADER, "");
+                    fname = fname.Substring(TBBlock.CDATA_RSHEADER.Length);
                 }
                 else continue;
 

@@ -21,6 +21,7 @@ namespace TB3_System.ViewModels
         public string BlockPath { get; private set; }
 
         public ObservableCollection<BlockItemMain> BlockCollection { get; set; }
+        private readonly object _blockLock = new object();
 
         private int _blockIndex = 0;
         public int BlockIndex
@@ -75,7 +76,7 @@ namespace TB3_System.ViewModels
             // Placeholder total until LoadcDataTask replaces it with the real block count.
             this.MaxItems = 10;
             // 他スレッドからのアクセスを許可するための設定
-            BindingOperations.EnableCollectionSynchronization(this.BlockCollection, new object());
+            BindingOperations.EnableCollectionSynchronization(this.BlockCollection, this._blockLock);
         }
 
         /// <summary>
@@ -102,8 +103,8 @@ namespace TB3_System.ViewModels
         }
 
         /// <summary>
-        /// Runs off the UI thread, so additions to BlockCollection depend on the synchronization
-        /// set up in the constructor.
+        /// Runs off the UI thread, so additions to BlockCollection take the lock registered for its
+        /// synchronization in the constructor.
         /// </summary>
         private void LoadcDataTask(string blkpath)
         {
@@ -125,7 +126,7 @@ namespace TB3_System.ViewModels
                     var reader = new TBOBlockReader();
                     reader.SetResource(resource.Background, resource.MouseDrawing, resource.RecordSound);
                     var synBlock = new BlockItemMain(reader);
-                    this.BlockCollection.Add(synBlock);
+                    lock (this._blockLock) this.BlockCollection.Add(synBlock);
                     this.LoadItems = i;
                     i++;
                     System.Threading.Thread.Sleep(100);     // 何故か最初の数枚の描画がおかしくなる

@@ -752,7 +752,7 @@ namespace TB3_System.ViewModels
             this.graceTimer.Tick += new EventHandler(this.graceTimer_Tick);
             this.sysVersion = sysver;
             this.OwnerClose = false;
-            this.HiddenSettingView = Visibility.Collapsed;
+            this.HiddenSettingView = App.SysAdMode ? Visibility.Visible : Visibility.Collapsed;
         }
         #endregion
 
