@@ -110,7 +110,7 @@ namespace TB3_System {
 					productionBar.Button108.Visibility = Visibility.Visible;// ごみ箱
 				}
 				productionBar.Separator1.Source = partsImage[15];// 部品BMP
-				productionBar.Separator1.Margin = new Thickness(10,marginTop,0,0);// ｾﾊﾟﾚｰﾀ
+				productionBar.Separator1.Margin = new Thickness(10,374,0,0);// ｾﾊﾟﾚｰﾀ
 				productionBar.Separator1.Visibility = Visibility.Visible;
 				productionBar.Button150.Margin = new Thickness(marginLeft,396,0,0);// ﾏﾈｰｼﾞｬ(出力)[>]
 				productionBar.Button150.Visibility = Visibility.Visible;

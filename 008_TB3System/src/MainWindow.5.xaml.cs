@@ -142,6 +142,7 @@ namespace TB3_System
                 productionBar.ShapeListBox04_01.SelectedIndex = -1;
                 productionBar.ShapeListBox04_02.SelectedIndex = -1;
                 productionBar.Button108.Visibility = Visibility.Visible;
+                shapeSelectComboBoxIndexProperty = -1;
                 eraserSelectComboBoxIndexProperty = ListBoxSelectIndexConvert(productionBar.EraserListBox04);
                 // Eraser indices are stored unmirrored, so the same value selects the matching
                 // eraser entry in ShapeListBox01.

@@ -31,6 +31,7 @@ namespace TB3_System
             productionBar.Button154.Visibility      = Visibility.Hidden;//グループ登録
             productionBar.Button155.Visibility      = Visibility.Hidden;//グループ解除
             productionBar.Button152.Visibility      = Visibility.Hidden;//ブロック絵差し替え
+            productionBar.Button153.Visibility      = Visibility.Hidden;//ブロック割当
 
             // Each layout method stores its own number here (1 to 6), so other code can tell which
             // mode the bar is in.

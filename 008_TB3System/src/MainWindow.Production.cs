@@ -315,7 +315,6 @@ namespace TB3_System
                         // failed concatenation never leaves a half-written DD.PMD in place.
                         File.Copy(path + "DDC.PMD", path + "DD.PMD", true);
                         File.Delete(path + "DDC.PMD");
-                        File.Delete(path + "DD3.PMD");
                         File.Delete(path + "DD2.PMD");
                         File.Delete(path + "DD1.PMD");
 
@@ -336,6 +335,7 @@ namespace TB3_System
 
                             File.Copy(path + "VDC.WAV", path + "VD.WAV", true);
                             File.Delete(path + "VDC.WAV");
+                            File.Delete(path + "DD3.PMD");
                             File.Delete(path + "VD3.WAV");
                             File.Delete(path + "VD2.WAV");
                             File.Delete(path + "VD1.WAV");
@@ -349,10 +349,11 @@ namespace TB3_System
                         }
                         else
                         {
-                            // When the sound trim fails, VD.WAV is restored from VD3. DD.PMD has
-                            // already been replaced at this point, so only the sound falls back to
-                            // its state before the edit.
+                            // When the sound trim fails, DD.PMD and VD.WAV are both restored from
+                            // DD3 and VD3, so strokes and voice stay as they were before the edit.
+                            File.Copy(path + "DD3.PMD", path + "DD.PMD", true);
                             System.IO.File.Copy(path + "VD3.WAV", path + "VD.WAV", true);
+                            File.Delete(path + "DD3.PMD");
                             File.Delete(path + "VD3.WAV");
                             File.Delete(path + "VD2.WAV");
                             File.Delete(path + "VD1.WAV");
@@ -469,7 +470,6 @@ namespace TB3_System
                         File.Copy(path + "DDC.PMD", path + "DD.PMD", true);
                         File.Delete(path + "DDC.PMD");
                     }
-                    File.Delete(path + "DD3.PMD");
                     File.Delete(path + "DD2.PMD");
                     File.Delete(path + "DD1.PMD");
 
@@ -491,13 +491,17 @@ namespace TB3_System
                             File.Copy(path + "VDC.WAV", path + "VD.WAV", true);
                             File.Delete(path + "VDC.WAV");
                         }
+                        File.Delete(path + "DD3.PMD");
                         File.Delete(path + "VD3.WAV");
                         File.Delete(path + "VD2.WAV");
                         File.Delete(path + "VD1.WAV");
                     }
                     else
                     {
+                        // The draw data goes back with the sound, so the two stay aligned.
+                        File.Copy(path + "DD3.PMD", path + "DD.PMD", true);
                         File.Copy(path + "VD3.WAV", path + "VD.WAV", true);
+                        File.Delete(path + "DD3.PMD");
                         File.Delete(path + "VD3.WAV");
                         File.Delete(path + "VD2.WAV");
                         File.Delete(path + "VD1.WAV");
