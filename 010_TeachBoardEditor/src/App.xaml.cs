@@ -6,6 +6,7 @@ using System.Windows.Threading;
 using System.IO;
 using System.Threading;
 using System.Globalization;
+using System.Runtime.InteropServices;
 
 using TeachBoardEditor.Model;
 
@@ -39,9 +40,9 @@ namespace TeachBoardEditor
             InitializeComponent();
 
 			
-			// The key comes from the GUID of the Type object's own type, not of this assembly, so
-			// every copy of the program computes the same name.
-			tbeKey = Assembly.GetExecutingAssembly().GetType().GUID.ToString();
+			// The key is this assembly's own GUID attribute, so every copy of this program, and no
+			// other program, computes the same name.
+			tbeKey = (Assembly.GetExecutingAssembly().GetCustomAttribute(typeof(GuidAttribute)) as GuidAttribute).Value;
 			// The constructor requests initial ownership; if another copy already owns the name,
 			// that request is not granted and the WaitOne below decides.
 			tbeMutex = new Mutex( true, tbeKey );
@@ -135,9 +136,8 @@ namespace TeachBoardEditor
 
 			catch (AbandonedMutexException)
 			{
-				// An abandoned mutex is acquired by this thread anyway, so it is released and
-				// closed here and the result stays false.
-				CloseInstance(0);
+				// An abandoned mutex is acquired by this thread anyway, so it is kept for the
+				// process lifetime and the result stays false.
 			}
 
 			catch (Exception)
@@ -186,9 +186,7 @@ namespace TeachBoardEditor
 			var process = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(AppDomain.CurrentDomain.FriendlyName));
 			foreach (var proc in process)
 			{
-				// Compares a process id with an AppDomain id; these are unrelated numbering
-				// schemes.
-				if (proc.Id == AppDomain.CurrentDomain.Id)
+				if (proc.Id == Process.GetCurrentProcess().Id)
 					continue;
 
 				if (proc.MainWindowHandle.Equals(IntPtr.Zero))
@@ -258,9 +256,9 @@ namespace TeachBoardEditor
 
 			string fileName = string.Format("UnhandledException_{0}.dmp", DateTime.Now.ToString("yyyyMMddHHmmss"));
 
-			// Throws when any of the three assembly attributes is missing; the caller swallows
-			// that and no report is written.
-			return Path.Combine(app, company.Company, product.Product, title.Title, fileName);
+			// Without a company attribute the company folder is left out; a missing product or
+			// title still throws, and the caller swallows that and no report is written.
+			return Path.Combine(app, company?.Company ?? string.Empty, product.Product, title.Title, fileName);
 		}
 
 

@@ -73,7 +73,6 @@ namespace TeachBoardEditor
                 break;
 
             default:
-                Close();
                 break;
             }
         }

@@ -78,9 +78,9 @@ namespace TeachBoardEditor.Model
         {
             var bitmap = new WriteableBitmap(BitmapFrame.Create(stream));
 
-            // Integer division: a 1000x500 image into 300x300 gives Max(3, 1) = 3, not 3.33, so
-            // the result can exceed the box slightly; width or height of zero throws.
-            double zoom = Math.Max(bitmap.PixelWidth / width, bitmap.PixelHeight / height);
+            // A 1000x500 image into 300x300 gives Max(3.33, 1.67) = 3.33, so the result fits the
+            // box.
+            double zoom = Math.Max((double)bitmap.PixelWidth / width, (double)bitmap.PixelHeight / height);
             // Images smaller than the box are never enlarged.
             if (zoom < 1)
             {
@@ -97,8 +97,8 @@ namespace TeachBoardEditor.Model
             result.BeginInit();
             result.CacheOption = BitmapCacheOption.OnLoad;
             result.StreamSource = stream;
-            // Setting both decode sizes fixes the output to exactly these pixels; with the integer
-            // zoom the aspect ratio is kept only approximately.
+            // Setting both decode sizes fixes the output to exactly these pixels; truncating them
+            // keeps the aspect ratio only approximately.
             result.DecodePixelWidth = (int)destRect.Width;
             result.DecodePixelHeight = (int)destRect.Height;
             result.EndInit();

@@ -271,6 +271,8 @@ namespace TeachBoardEditor.View
         {
             var lbox = sender as ListBox;
             var p = e.GetTouchPoint(lbox).Position;
+            // A new touch may reuse the id of the last one that dragged.
+            touchID = -1;
             // true forces selection of the touched item.
             this.PushDown(lbox, p, true);
         }
@@ -283,8 +285,8 @@ namespace TeachBoardEditor.View
         private void BlockLine_TouchMove(object sender, TouchEventArgs e)
         {
             Console.WriteLine("Touch id :{0}", e.TouchDevice.Id);
-            // Each touch device starts at most one drag: once DragMove has started one for an id,
-            // further moves from that same id are ignored until a different id moves.
+            // Each touch starts at most one drag: once DragMove has started one for an id, further
+            // moves from that same id are ignored until the next touch down.
             if (touchID != e.TouchDevice.Id)
             {
                 var lbox = sender as ListBox;

@@ -294,6 +294,8 @@ namespace TeachBoardEditor.View
 
 		private void BlockList_PreviewTouchDown(object sender, TouchEventArgs e)
 		{
+			// A new touch may reuse the id of the last one that dragged.
+			touchID = -1;
 			//Touch count check
 			touchCount++;
 			// A third or later touch inside the window matches neither branch, so it neither
@@ -352,8 +354,8 @@ namespace TeachBoardEditor.View
 		private void BlockList_TouchMove(object sender, TouchEventArgs e)
 		{
 			Console.WriteLine("Touch id :{0}", e.TouchDevice.Id);
-			// Once a move from a touch device has started a drag, later moves from the same device
-			// are ignored so it is not restarted.
+			// Once a move from a touch has started a drag, later moves from the same touch are
+			// ignored so it is not restarted.
 			if (touchID != e.TouchDevice.Id)
 			{
 

@@ -33,10 +33,13 @@ namespace TeachBoardEditor.ViewModel {
             var parameterString = parameter as string;
             // value must be a bool; any other type throws here.
             var flag = (bool)value;
-            if(parameterString == null || !flag) {
+            // An unchecked control leaves the source alone; the newly checked one sets it.
+            if(!flag) {
+                return Binding.DoNothing;
+            }
+            if(parameterString == null) {
                 try {
-                    // An unchecked control maps back to the member whose value is zero, if the
-                    // enum has one.
+                    // Without a parameter the control maps back to the member whose value is zero.
                     return Enum.Parse(targetType, "0");
                 } catch(Exception) {
 
