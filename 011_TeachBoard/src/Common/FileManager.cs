@@ -163,7 +163,7 @@ namespace TeachBoard.Common
                 // 内部では従来通り、カッコで囲まれる前のベースのファイル名を使用する
                 string nameSuffixNumber = string.Format("{0} ({1})", basenametrim, count);
                 // カッコ付き数字はファイル名のみに付加し、Pathには付加しないよう制御する
-                string newname = basename.Replace(basenametrim, nameSuffixNumber);
+                string newname = nameSuffixNumber + basename.Substring(basenametrim.Length);
                 newfilepath = Path.Combine(dir, newname);
             } while(count <= 9999);
 

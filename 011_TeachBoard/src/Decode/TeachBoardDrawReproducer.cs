@@ -467,9 +467,10 @@ namespace TeachBoard.Decode
         {
             using (MemoryStream ms = new MemoryStream())
             {
-                // The System.Drawing bitmap is passed to WPF through a PNG stream. The
-                // WriteableBitmap is built while the stream is still open.
+                // The System.Drawing bitmap is passed to WPF through a PNG stream, read back from
+                // its start. The WriteableBitmap is built while the stream is still open.
                 Resources.CursorImage.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                ms.Position = 0;
                 cursorsBitmap = new WriteableBitmap(BitmapFrame.Create(ms));
             }
         }
@@ -736,14 +737,12 @@ namespace TeachBoard.Decode
                 DrawingCursor(currect, exDrawData[exDrawData.Count - 1]);
             bool isscope;
             DrawingActLines(drawstrokes, exDrawData, exNext, out isscope);
-            // The committed shape's strokes stay in lastStrokes after DrawingActLines. Clearing
-            // the list here stops the next preview from removing the finished shape from
-            // drawstrokes. Resetting pmdProvPrev makes the next preview draw even if it lands on
-            // the same entry.
+            // DrawingActLines has already released each committed shape from lastStrokes.
+            // Resetting pmdProvPrev makes the next preview draw even if it lands on the same
+            // entry.
             if (isscope)
             {
                 pmdProvPrev = new ExPenMoveData();
-                lastStrokes.Clear();
             }
             // A preview is drawn only while a shape scope is still open and playback is moving
             // forward. The batch's last entry acts as the provisional end point.
@@ -782,7 +781,6 @@ namespace TeachBoard.Decode
             if (isscope)
             {
                 pmdProvPrev = new ExPenMoveData();
-                lastStrokes.Clear();
             }
             if (isprogress && !pmdScope.Equals(new ExPenMoveData()))
                 DrawingProvLines(drawstrokes, exDrawData[exDrawData.Count - 1]);
@@ -1030,6 +1028,9 @@ namespace TeachBoard.Decode
                     }
                     // スコープの初期化
                     pmdScope = new ExPenMoveData();
+                    // The committed shape stays in drawstrokes but leaves lastStrokes, so a later
+                    // shape closed in the same batch does not remove it as a preview.
+                    lastStrokes.Clear();
                     // The scope is reset here whether or not a shape was drawn. isscope tells the
                     // caller to drop the preview bookkeeping.
                     isscope = true;

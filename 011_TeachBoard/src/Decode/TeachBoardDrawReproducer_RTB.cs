@@ -466,6 +466,7 @@ namespace TeachBoard.Decode {
             // before the stream is disposed.
             using (MemoryStream cursorMs = new MemoryStream()) {
                 Resources.CursorImage.Save(cursorMs, ImageFormat.Png);
+                cursorMs.Position = 0;
                 cursorBrush = new ImageBrush(new WriteableBitmap(BitmapFrame.Create(cursorMs)));
             }
             // Absolute units make the Viewbox rectangles set in DrawingCursor positions on the
@@ -480,6 +481,7 @@ namespace TeachBoard.Decode {
             DrawPmd = pmd;
             BackSource = ImageAdjustDPI(bksource);
             backSize = new Size(bksource.PixelWidth, bksource.PixelHeight);
+            pmdCount = pmd.Length;
 
             DrawDataInitialize();
         }
@@ -647,7 +649,7 @@ namespace TeachBoard.Decode {
             DrawingGroup dg = new DrawingGroup();
             using (var drawingContext = dg.Open()) {
 
-                Rect exrect = new Rect();
+                Rect exrect = Rect.Empty;
                 switch (exdraw.Command & PI_MASK) {
                     case 0x1000000:
                         exrect = new Rect(32, GetCripPoint(exdraw.Command), 32, 32);

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Text;
+using TeachBoard.Common;
 using TeachBoard.Common.Sound;
 using TeachBoard.Data;
 using TeachBoard.Decode;
@@ -187,6 +188,19 @@ namespace TeachBoard.Tests.Library
 
                 var missing = Assert.Throws<TeachBoardDecodeException>(() => new TeachBoardFileReader(Path.Combine(d.Dir, "none.TBO-LN")));
                 Assert.IsType<FileNotFoundException>(missing.InnerException);
+            }
+        }
+
+        [Fact]
+        public void NameSuffixNumberNumbersOnlyTheBaseName()
+        {
+            using (var d = new TeachBoardTestData())
+            {
+                // A one-letter base name that also occurs in the extension.
+                string first = d.Write("L.TBO-LN", new byte[1]);
+                Assert.Equal(Path.Combine(d.Dir, "L (1).TBO-LN"), FileManager.NameSuffixNumber(first));
+                d.Write("L (1).TBO-LN", new byte[1]);
+                Assert.Equal(Path.Combine(d.Dir, "L (2).TBO-LN"), FileManager.NameSuffixNumber(first));
             }
         }
 

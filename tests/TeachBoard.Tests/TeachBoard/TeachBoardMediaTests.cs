@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.IO;
 using System.Reflection;
 using TeachBoard.Common.Drawing;
 using TeachBoard.Common.Sound;
@@ -31,6 +32,25 @@ namespace TeachBoard.Tests.Library
 
             Assert.Equal(0xFF, mp3[0]);
             Assert.InRange(Mp3FileReader.GetMp3DurationTime(mp3, mp3.Length), 1900, 2250);
+        }
+
+        [Fact]
+        public void Mp3LayerIFramesAreWalkedToTheEnd()
+        {
+            // MPEG-1 Layer I, 384 kbps, 44.1 kHz: 416-byte frames, 420 with the padding slot.
+            var ms = new MemoryStream();
+            for (int i = 0; i < 100; i++)
+            {
+                int pad = i % 2;
+                var frame = new byte[(12 * 384000 / 44100 + pad) * 4];
+                frame[0] = 0xFF; frame[1] = 0xFF; frame[2] = (byte)(0xC0 | pad << 1);
+                ms.Write(frame, 0, frame.Length);
+            }
+            var mp3 = ms.ToArray();
+
+            Assert.Equal(41800, mp3.Length);
+            // 41800 bytes at 384 kbit/s: about 871 ms, as long as the 100 * 384 samples last.
+            Assert.Equal(41800 * 8 / 384.0, Mp3FileReader.GetMp3DurationTime(mp3, mp3.Length), 6);
         }
 
         private static Color Pixel(DrawableBitmap layer, int x, int y)

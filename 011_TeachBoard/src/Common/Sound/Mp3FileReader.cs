@@ -111,9 +111,11 @@ namespace TeachBoard.Common.Sound
                             // plus the padding bit.
                             PaddingSize = (int)((Exc_SampleNum[ver, obj.Layer - 1] * rate * 1000) / 8 / (SamplingRate)) + obj.Pudding;
 
+                            // Layer I counts four-byte slots: 12 * bitrate / sampling rate slots plus
+                            // the padding slot.
                             if (obj.Layer == 3)
                             {
-                                PaddingSize *= 4;
+                                PaddingSize = (12 * rate * 1000 / SamplingRate + obj.Pudding) * 4;
                             }
 
                             // Three header bytes were already read, so this skips the rest of the
