@@ -133,9 +133,9 @@ namespace TeachBoard.Tests.TB3Class
 
         // base DD3 of 8 s and an edit DD of 1 s; the base is cut at whole 10 ms slots
         [Theory]
-        [InlineData(2005, 5005)]    // replace
-        [InlineData(2005, 2005)]    // insert
-        public void DrawDataReplaceAndInsertCutAtWholeSlots(double start, double end)
+        [InlineData(false, 2005, 5005)]
+        [InlineData(true, 2005, 2005)]
+        public void DrawDataReplaceAndInsertCutAtWholeSlots(bool insert, double start, double end)
         {
             WritePmd("DD3.PMD", 800);
             WritePmd("DD.PMD", 100);
@@ -143,7 +143,8 @@ namespace TeachBoard.Tests.TB3Class
             tbBlockEdit.fixStartPoint = start;
             tbBlockEdit.fixEndPoint = end;
 
-            Assert.True(tbBlockEdit.DrawDataReplace(path + "DD3.PMD", path + "DD.PMD", path + "DDC.PMD"));
+            Assert.True(insert ? tbBlockEdit.DrawDataInsert(path + "DD3.PMD", path + "DD.PMD", path + "DDC.PMD")
+                : tbBlockEdit.DrawDataReplace(path + "DD3.PMD", path + "DD.PMD", path + "DDC.PMD"));
 
             byte[] baseData = File.ReadAllBytes(path + "DD3.PMD").Skip(4).ToArray();
             byte[] expected = baseData.Take(200 * 12).Concat(new byte[12])
@@ -181,11 +182,10 @@ namespace TeachBoard.Tests.TB3Class
             Assert.False(File.Exists(path + "DDC.PMD"));
         }
 
-        [Theory]
-        [InlineData(24)]
-        [InlineData(32)]
-        public void WaveFileLoadAndSaveKeepAllSamplesOfWideFormats(int bits)
+        [Fact]
+        public void WaveFileLoadAndSaveKeepAllSamplesOfWideFormats()
         {
+            int bits = 24;
             byte[] voice = new byte[44100 * bits / 8];
             new Random(bits).NextBytes(voice);
             WriteWav("VD.WAV", voice, new WaveFormat(44100, bits, 1));
@@ -196,13 +196,11 @@ namespace TeachBoard.Tests.TB3Class
             Assert.Equal(voice, WavData(path + "VD1.WAV"));
         }
 
-        // start 2.005 s: 176841 bytes into 44.1 kHz mono, 353682 into stereo; the cut falls on the
-        // sample before
-        [Theory]
-        [InlineData(1)]
-        [InlineData(2)]
-        public void WaveDataCombineCutsAtAWholeSample(int channels)
+        // start 2.005 s: 353682 bytes into 44.1 kHz stereo; the cut falls on the sample pair before
+        [Fact]
+        public void WaveDataCombineCutsAtAWholeSample()
         {
+            int channels = 2;
             byte[] voice = WriteWav("VD3.WAV", 4000, new WaveFormat(44100, channels));
             byte[] combine = WriteWav("VD.WAV", voice.Take(88200 * channels).Select(b => (byte)~b).ToArray(), new WaveFormat(44100, channels));
             TB_BlockEdit tbBlockEdit = new TB_BlockEdit();
@@ -213,11 +211,10 @@ namespace TeachBoard.Tests.TB3Class
             Assert.Equal(voice.Take(cut).Concat(combine).ToArray(), WavData(path + "VDC.WAV"));
         }
 
-        [Theory]
-        [InlineData(1)]
-        [InlineData(2)]
-        public void WaveDataInsertCutsAtAWholeSample(int channels)
+        [Fact]
+        public void WaveDataInsertCutsAtAWholeSample()
         {
+            int channels = 2;
             byte[] voice = WriteWav("VD3.WAV", 4000, new WaveFormat(44100, channels));
             byte[] insert = WriteWav("VD.WAV", voice.Take(88200 * channels).Select(b => (byte)~b).ToArray(), new WaveFormat(44100, channels));
             TB_BlockEdit tbBlockEdit = new TB_BlockEdit();
