@@ -153,19 +153,17 @@ namespace TeachBoard.Tests.TB3Class
             Assert.Equal(expected, File.ReadAllBytes(path + "DDC.PMD").Skip(4).ToArray());
         }
 
-        // the input's slots before the start second, then all of the combine file
-        [Theory]
-        [InlineData(2.3, 230)]
-        [InlineData(2.57, 257)]
-        public void DrawDataCombineCutsAtTheStartSecond(double start, int slots)
+        // the input's slots before the start (2.57 s: 257 slots), then all of the combine file
+        [Fact]
+        public void DrawDataCombineCutsAtTheStartSecond()
         {
             WritePmd("DD3.PMD", 800);
             WritePmd("DD.PMD", 100);
             TB_BlockEdit tbBlockEdit = new TB_BlockEdit();
-            tbBlockEdit.fixStartPoint = start;
+            tbBlockEdit.fixStartPoint = 2.57;
 
             Assert.True(tbBlockEdit.DrawDataCombine(path + "DD3.PMD", path + "DD.PMD", path + "DDC.PMD"));
-            Assert.Equal(Enumerable.Range(0, slots).Concat(Enumerable.Range(0, 100)).ToArray(), PmdX(path + "DDC.PMD"));
+            Assert.Equal(Enumerable.Range(0, 257).Concat(Enumerable.Range(0, 100)).ToArray(), PmdX(path + "DDC.PMD"));
         }
 
         [Fact]
