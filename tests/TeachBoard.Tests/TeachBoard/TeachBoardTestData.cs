@@ -9,6 +9,11 @@ using System.Threading;
 using TeachBoard.Common.Sound;
 using TeachBoard.Data;
 using TeachBoard.Encode;
+using Xunit;
+
+// The test classes run one at a time: libgdiplus and the LAME library are native code that two
+// tests must not drive at once, and the environment and temp folders are shared by the process.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace TeachBoard.Tests.Library
 {
