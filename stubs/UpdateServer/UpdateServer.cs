@@ -1,4 +1,4 @@
-// Update-server stand-in for TB3_System's SystemUpdater (008_TB3System/src/Models/SystemUpdater.cs).
+// Update-server stand-in for TB3_System's SystemUpdater (TB3_System/Models/SystemUpdater.cs).
 // Not part of the product: the tests compile it in and point the user setting UpdateServer at it.
 // It listens on loopback only (http://127.0.0.1:<free port>/update/) and serves the protocol the
 // updater reads: "version.txt" = the newest version, a line break, the installer's file name; and

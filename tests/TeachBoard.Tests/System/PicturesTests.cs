@@ -19,11 +19,11 @@ namespace TeachBoard.Tests.TB3System
             // (the test host under Mono gives the base directory without its closing separator)
             string root = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\') + Path.DirectorySeparatorChar;
             string source = root;
-            while (!Directory.Exists(Path.Combine(source, "008_TB3System")))
+            while (!Directory.Exists(Path.Combine(source, "TB3_System")))
             {
                 source = Path.GetDirectoryName(source.TrimEnd(Path.DirectorySeparatorChar));
             }
-            string[] names = Directory.GetFiles(Path.Combine(source, "008_TB3System", "src"), "MainWindow*.cs")
+            string[] names = Directory.GetFiles(Path.Combine(source, "TB3_System"), "MainWindow*.cs")
                 .SelectMany(file => Regex.Matches(File.ReadAllText(file), @"System\\+Data\\+(\d{3}_\d{4})\.TB3_IMG").Cast<Match>())
                 .Select(match => match.Groups[1].Value)
                 .Distinct()
