@@ -4,11 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
-using TB3_Base;
-using TB3_Localize;
-using TB3_Sequence;
 using NAudio.Wave;
-using TB3_Drawing;
 using NAudio;
 
 namespace TB3_Class {

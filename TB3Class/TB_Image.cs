@@ -156,4 +156,12 @@ namespace TB3_Image
             return true;
         }
     }
+
+    // 画像の保存形式
+    public enum ImageSaveFormat
+    {
+        BMP,
+        JPEG,
+        PNG,
+    }
 }

@@ -5,7 +5,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.IO;
 using System.Reflection;
-using TB3_Localize;
 
 namespace TB3_Class
 {

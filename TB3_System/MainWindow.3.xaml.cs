@@ -3,10 +3,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-using TB3_Base.Define;
 
 using TB3_Class;
-using TB3_Class.TB_Define;
 
 namespace TB3_System {
 	public partial class MainWindow:Window{

@@ -5,7 +5,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using System.Windows.Ink;
-using Console = TB3_Base.TB3_Console;
 using Brushes = System.Windows.Media.Brushes;
 using Image = System.Windows.Controls.Image;
 using Point = System.Windows.Point;
@@ -16,15 +15,7 @@ using MessageBox = System.Windows.MessageBox;
 using NAudio;
 using NAudio.Wave;
 using NAudio.CoreAudioApi;
-using TB3_BlockManage;
-using TB3_Pen;
-using TB3_BlockEdit;
-using TB3_Drawing;
-using TB3_SoundRec;
-using TB3_SoundPlay;
-using TB3_UAM;
 using TB3_Decode;
-using TB3_Base;
 
 namespace TB3_System
 {

@@ -21,7 +21,6 @@ using TB3_System.Controls;
 using TB3_System.ViewModels;
 
 using TB3_Class;
-using TB3_Pen.Pen;
 
 namespace TB3_System
 {

@@ -20,9 +20,7 @@ using System.Windows.Automation.Provider;
 using System.Drawing;
 using System.Drawing.Imaging;
 
-using TB3_Base.TB_Base;
 using TB3_Class;
-using TB3_Util;
 
 namespace TB3_System
 {

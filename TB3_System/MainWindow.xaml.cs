@@ -7,14 +7,10 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Ink;
 using System.Windows.Threading;
-using TB3_Base;
 using TB3_Class;
-using TB3_Drawing;
 using TB3_Image;
-using TB3_BlockEdit;
 using System.Drawing.Imaging;
 using DrawingPoint = System.Drawing.Point;
-using TB3_Pen;
 
 namespace TB3_System
 {

@@ -7,7 +7,6 @@ using System.Threading;         //スレッド
 
 using System.ComponentModel;    //CancelEventArgs
 
-using TB3_Base;
 
 namespace TB3_System
 {

@@ -1,10 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Windows.Controls;
 
-using TB3_Setting;
-using TB3_Setting.XmlExchange;
-using TB3_TeachBoardData;
-using TB3_TeachBoardData.PenMove;
 using TeachBoardEditor.Properties;
 
 namespace TeachBoardEditor.Model

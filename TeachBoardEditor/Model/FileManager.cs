@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Windows.Media.Imaging;
 
-using TeachBoard.Common.XmlRw.Blocks;
 using System.Drawing;
 
 namespace TeachBoardEditor.Model

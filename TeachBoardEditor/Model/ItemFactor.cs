@@ -1,5 +1,4 @@
 using System;
-using TB3_Setting;
 
 namespace TeachBoardEditor.Model
 {

@@ -6,7 +6,6 @@ using System.Xml.Serialization;
 using System.ComponentModel;
 using System.IO;
 using System.Text;
-using TB3_Setting;
 using TB3_Class;
 
 namespace TeachBoardEditor.Model

@@ -4,9 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows;
 using System.Windows.Input;
-using TB3Localize;
 using TeachBoardEditor.ViewModel;
-using TeachBoardTool;
 
 namespace TeachBoardEditor.View
 {
