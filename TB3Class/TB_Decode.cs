@@ -5,7 +5,6 @@ using System.IO;
 using System.Text;
 using System.Windows.Forms;
 using NAudio.Wave;
-using NAudio;
 
 namespace TB3_Class {
     public struct ExPenMoveData {
