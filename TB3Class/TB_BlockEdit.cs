@@ -194,7 +194,7 @@ namespace TB3_Class
                     waveFileHeader.sizeOfData = tagData.sizeOfFmtData;
 
                     // 音声データ取得
-                    int nSampleCount = (int)((Int64)waveFileHeader.sizeOfData / (waveFileHeader.bitsPerSample / 8));
+                    int nSampleCount = (int)(waveFileHeader.sizeOfData / (waveFileHeader.bitsPerSample / 8));
                     // Anything other than 16 bits is read as single bytes, all sizeOfData of them,
                     // so 24- and 32-bit samples are kept whole.
                     if (is16bitsPerSample())
@@ -590,7 +590,7 @@ namespace TB3_Class
                     binaryReader.Dispose();
 
                     // outputFileの先頭4バイト書き換え
-                    fileLength += (int)(nTimePos / 4);
+                    fileLength += nTimePos / 4;
                     // The count is written last because it is only known after the combine data is
                     // copied. The writer must still be open here, or the seek fails.
                     binaryWriter.Seek(0, SeekOrigin.Begin);
@@ -791,7 +791,7 @@ namespace TB3_Class
                     baseReader.ReadInt32();
                     // The seek is from the current position, just after the count, so
                     // FRONT_POSITION is measured from the start of the data.
-                    baseReader.BaseStream.Seek((long)FRONT_POSITION, SeekOrigin.Current);
+                    baseReader.BaseStream.Seek(FRONT_POSITION, SeekOrigin.Current);
                     TRIM_FILE = baseReader.ReadBytes(BACK_POSITION- FRONT_POSITION);
                 }
 
