@@ -936,7 +936,7 @@ Int16[] sdst;
                 // 変数に入っている現在のWAVデータを移し代える
                 scon = wave16bitData;
                 // 変数に入っているデータサイズを移し変える
-                uint sampRate = waveFileHeader.sizeOfData;
+                uint appendDataSize = waveFileHeader.sizeOfData;
 
                 // The input is loaded last, so its header (format and size) is used for the
                 // output.
@@ -948,11 +948,11 @@ Int16[] sdst;
                     Buffer.BlockCopy(wave16bitData, 0, sdst, 0, wave16bitData.Length * 2);
                     // The appended data starts at the input's byte length, because BlockCopy
                     // offsets are in bytes: two per 16-bit sample.
-                    Buffer.BlockCopy(scon, 0, sdst, wave16bitData.Length * 2, (int)sampRate);
+                    Buffer.BlockCopy(scon, 0, sdst, wave16bitData.Length * 2, (int)appendDataSize);
 
                     // The size must grow by the appended bytes, or the saved header would not
                     // match the written samples.
-                    waveFileHeader.sizeOfData += sampRate;
+                    waveFileHeader.sizeOfData += appendDataSize;
                     wave16bitData = sdst;  // データ最後方に ?
                     if (!WavFileSave(outputFileName))
                     {
