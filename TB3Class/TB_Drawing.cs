@@ -22,7 +22,7 @@ namespace TB3_Class
         private StrokeCollection drawStrokes;   /* 一時的な描画を行うための値 */
         public DrawData currentDrawData;        /* リアルタイムの描画データ */
         private bool isAbsorb;                  /* 直線モード時、他の直線に吸着しているか */
-        private const int DIFF_PIXCELS = (int)20;
+        private const int DIFF_PIXCELS = 20;
 
 
         public enum DrawState                   /* 定数:描画操作 */
@@ -620,8 +620,7 @@ namespace TB3_Class
                             // in slot order.
                             writer.Write((Int32)savePoints[i].Value.X);
                             writer.Write((Int32)savePoints[i].Value.Y);
-                            Int32 saveCommand = saveCommands[i].Value;
-                            writer.Write(saveCommand);
+                            writer.Write(saveCommands[i].Value);
                         }
                         catch (Exception)
                         {
@@ -996,8 +995,8 @@ namespace TB3_Class
             if (modifier == ModifierKeys.None && Math.Abs(start.Y - end.Y) < DIFF_PIXCELS)
             {
                 isAbsorb = true;
-                double minX = (double)Math.Min(start.X, end.X);
-                double maxX = (double)Math.Max(start.X, end.X);
+                double minX = Math.Min(start.X, end.X);
+                double maxX = Math.Max(start.X, end.X);
                 // Horizontal dashes repeat every 9 px and vertical ones every 10 px. Each is 5 px
                 // long and clipped at the end point.
                 for (double x = minX; x < maxX; x += 9)
@@ -1011,8 +1010,8 @@ namespace TB3_Class
             else if (modifier == ModifierKeys.None && Math.Abs(start.X - end.X) < DIFF_PIXCELS)
             {
                 isAbsorb = true;
-                double minY = (double)Math.Min(start.Y, end.Y);
-                double maxY = (double)Math.Max(start.Y, end.Y);
+                double minY = Math.Min(start.Y, end.Y);
+                double maxY = Math.Max(start.Y, end.Y);
                 for (double y = minY; y < maxY; y += 10)
                 {
                     buffStylusPoints.Add(new StylusPoint(start.X, y));
@@ -1029,9 +1028,9 @@ namespace TB3_Class
                 double dRow = Math.Abs(start.X - end.X);
                 double dCol = Math.Abs(start.Y - end.Y);
                 double distanceLineToLine = Math.Sqrt(Math.Pow(dRow, 2) + Math.Pow(dCol, 2));
-                double offsetX = (double)(Math.Min(start.X, end.X) + dRow / 2);
-                double offsetY = (double)(Math.Min(start.Y, end.Y) - (distanceLineToLine - dCol) / 2);
-                double offsetYMax = (double)(Math.Max(start.Y, end.Y) + (distanceLineToLine - dCol) / 2);
+                double offsetX = Math.Min(start.X, end.X) + dRow / 2;
+                double offsetY = Math.Min(start.Y, end.Y) - (distanceLineToLine - dCol) / 2;
+                double offsetYMax = Math.Max(start.Y, end.Y) + (distanceLineToLine - dCol) / 2;
                 for (double y = offsetY; y < offsetYMax; y += 10)
                 {
                     buffStylusPoints.Add(new StylusPoint(offsetX, y));
@@ -1070,8 +1069,8 @@ namespace TB3_Class
             if (modifier == ModifierKeys.None && Math.Abs(start.Y - end.Y) < DIFF_PIXCELS)
             {
                 isAbsorb = true;
-                double minX = (double)Math.Min(start.X, end.X);
-                double maxX = (double)Math.Max(start.X, end.X);
+                double minX = Math.Min(start.X, end.X);
+                double maxX = Math.Max(start.X, end.X);
                 // Each 10 px period has an up hump and a down hump of ±2 px, each 5 px wide.
                 // Partial humps at the end are closed by the flush after the loop.
                 for (double x = minX; x < maxX; x += 10)
@@ -1103,8 +1102,8 @@ namespace TB3_Class
             else if (modifier == ModifierKeys.None && Math.Abs(start.X - end.X) < DIFF_PIXCELS)
             {
                 isAbsorb = true;
-                double minY = (double)Math.Min(start.Y, end.Y);
-                double maxY = (double)Math.Max(start.Y, end.Y);
+                double minY = Math.Min(start.Y, end.Y);
+                double maxY = Math.Max(start.Y, end.Y);
                 for (double y = minY; y < maxY; y += 10)
                 {
                     buffStylusPoints.Add(new StylusPoint(start.X, y));
@@ -1137,9 +1136,9 @@ namespace TB3_Class
                 double dRow = Math.Abs(start.X - end.X);
                 double dCol = Math.Abs(start.Y - end.Y);
                 double distanceLineToLine = Math.Sqrt(Math.Pow(dRow, 2) + Math.Pow(dCol, 2));
-                double offsetX = (double)(Math.Min(start.X, end.X) + dRow / 2);
-                double offsetY = (double)(Math.Min(start.Y, end.Y) - (distanceLineToLine - dCol) / 2);
-                double offsetYMax = (double)(Math.Max(start.Y, end.Y) + (distanceLineToLine - dCol) / 2);
+                double offsetX = Math.Min(start.X, end.X) + dRow / 2;
+                double offsetY = Math.Min(start.Y, end.Y) - (distanceLineToLine - dCol) / 2;
+                double offsetYMax = Math.Max(start.Y, end.Y) + (distanceLineToLine - dCol) / 2;
                 for (double y = offsetY; y < offsetYMax; y += 10)
                 {
                     buffStylusPoints.Add(new StylusPoint(offsetX, y));
@@ -1202,7 +1201,7 @@ namespace TB3_Class
                 // 361 points, 1° apart, so the last point meets the first and closes the curve.
                 for (int i = 0; i <= 360; i++)
                 {
-                    double radian = (((double)i)) * Math.PI / 180;
+                    double radian = (double)i * Math.PI / 180;
                     buffStylusPoints.Add(new StylusPoint(start.X + dRadius * Math.Cos(radian), start.Y + dRadius * Math.Sin(radian)));
                 }
                 drawStrokes.Add(new Stroke(new StylusPointCollection(buffStylusPoints), tbPen.recDrawLayerDA.Clone()));
@@ -1216,7 +1215,7 @@ namespace TB3_Class
                 double height = Math.Abs(start.Y - end.Y);
                 for (int i = 0; i <= 360; i++)
                 {
-                    double radian = (((double)i)) * Math.PI / 180;
+                    double radian = (double)i * Math.PI / 180;
                     buffStylusPoints.Add(new StylusPoint(start.X + width * Math.Cos(radian), start.Y + height * Math.Sin(radian)));
                 }
                 drawStrokes.Add(new Stroke(new StylusPointCollection(buffStylusPoints), tbPen.recDrawLayerDA.Clone()));
