@@ -464,7 +464,7 @@ namespace TB3_Class
 
             if(drawDataList.Count > 0)
             {
-                bool IsDrawingInPreviousco = false;
+                bool isDrawingInPreviousCommand = false;
                 foreach (DrawData drawData in drawDataList)
                 {
                     Point point = new Point(drawData.x, drawData.y);
@@ -530,7 +530,7 @@ namespace TB3_Class
 
                         // Remembers whether the last command placed into an empty slot was a
                         // drawing command; the overwrite rule below compares against it.
-                        IsDrawingInPreviousco = IsDrawingCommand(command);
+                        isDrawingInPreviousCommand = IsDrawingCommand(command);
                     }
                     else if (index > 0 && savePoints[index - 1] == null)
                     {
@@ -549,7 +549,7 @@ namespace TB3_Class
                         {
                             if(index > 0)
                             {
-                                if(IsDrawingCommand(saveCommands[index-1].Value) == IsDrawingInPreviousco)
+                                if(IsDrawingCommand(saveCommands[index-1].Value) == isDrawingInPreviousCommand)
                                 {
                                     savePoints[index] = point;
                                     saveCommands[index] = command;
