@@ -670,13 +670,13 @@ namespace TB3_Class
                         writer.Write(saveY);
                         writer.Write(saveDrawFlag);
 
-                        // OldSave walks slots in step with the record list. elapsedTimeMilli holds
+                        // OldSave walks slots in step with the record list. nextSlot holds
                         // the slot of the next unread record. Slot 0 is always written as zeros.
-                        long elapsedTimeMilli = (long)Math.Round(drawDataList[saveIndex].elapsedTimeMilli / 10.0);
+                        long nextSlot = (long)Math.Round(drawDataList[saveIndex].elapsedTimeMilli / 10.0);
 
                         for (int i = 1; i < dataSize; i++)
                         {
-                            if (i >= elapsedTimeMilli)
+                            if (i >= nextSlot)
                             {
                                 if (saveIndex <= maxIndex)
                                 {
@@ -689,7 +689,7 @@ namespace TB3_Class
 
                                         long time = (long)Math.Round(drawDataList[saveIndex + skip].elapsedTimeMilli / 10.0);
 
-                                        while (time == elapsedTimeMilli)
+                                        while (time == nextSlot)
                                         {
                                             skip++;
                                             if ((saveIndex + skip) > maxIndex) break;
@@ -750,7 +750,7 @@ namespace TB3_Class
 
                                     if (saveIndex <= maxIndex)
                                     {
-                                        elapsedTimeMilli = (long)Math.Round(drawDataList[saveIndex].elapsedTimeMilli / 10.0);
+                                        nextSlot = (long)Math.Round(drawDataList[saveIndex].elapsedTimeMilli / 10.0);
                                     }
                                 }
                             }
