@@ -6,7 +6,6 @@ using System.Threading;
 using System.Windows.Controls;
 using NAudio.Wave;
 using NAudio.CoreAudioApi;
-using TB3_Class;
 
 namespace TB3_Class
 {
