@@ -5,7 +5,6 @@ using System.Text;
 using System.Xml.Serialization;
 using System.ComponentModel;
 using System.IO;
-using System.Text;
 using TB3_Class;
 
 namespace TeachBoardEditor.Model
@@ -143,9 +142,7 @@ namespace TeachBoardEditor.Model
                 using (StreamReader xml_sr = new StreamReader(langPath, new UTF8Encoding(false)))
                 {
                     var serializer = new XmlSerializer(typeof(EditorElements));
-                    EditorElements buf = serializer.Deserialize(xml_sr) as EditorElements;
-
-                    return buf;
+                    return serializer.Deserialize(xml_sr) as EditorElements;
                 }
             }
             catch (Exception ex)
