@@ -15,7 +15,7 @@ namespace TeachBoardEditor
         {
             get
             {
-                return (dynamic)this.DataContext;
+                return this.DataContext;
             }
         }
 
