@@ -16,7 +16,7 @@ namespace TeachBoardEditor
         {
             get
             {
-                return (dynamic)this.DataContext;
+                return this.DataContext;
             }
         }
 
