@@ -17,7 +17,7 @@ namespace TeachBoardEditor
         {
             get
             {
-                return (dynamic)this.DataContext;
+                return this.DataContext;
             }
         }
 
