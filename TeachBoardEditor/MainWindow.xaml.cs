@@ -83,20 +83,20 @@ namespace TeachBoardEditor
             switch (winMsg.Type)
             {
             case WindowMessageType.Fix: // ファイル名修正
-                var dialog0 = new NamefixWindow( winMsg.Context );
-                dialog0.Owner = this;
+                var namefixDialog = new NamefixWindow( winMsg.Context );
+                namefixDialog.Owner = this;
                 // ShowDialog blocks until the dialog closes, so the sender can read Result right
                 // after sending.
-                winMsg.Result = dialog0.ShowDialog();
+                winMsg.Result = namefixDialog.ShowDialog();
                 break;
 
             case WindowMessageType.Chapter:
                 // Converted to screen coordinates because ChapterNameWindow sets Left and Top from
                 // it.
                 var mouse = PointToScreen( Mouse.GetPosition( this ) );
-                var dialog1 = new ChapterNameWindow( winMsg.Context, mouse );
-                dialog1.Owner = this;
-                winMsg.Result = dialog1.ShowDialog();
+                var chapterDialog = new ChapterNameWindow( winMsg.Context, mouse );
+                chapterDialog.Owner = this;
+                winMsg.Result = chapterDialog.ShowDialog();
                 break;
             }
         }
