@@ -32,9 +32,9 @@ namespace TeachBoardEditor.ViewModel {
             System.Globalization.CultureInfo culture) {
             var parameterString = parameter as string;
             // value must be a bool; any other type throws here.
-            var flag = (bool)value;
+            var isChecked = (bool)value;
             // An unchecked control leaves the source alone; the newly checked one sets it.
-            if(!flag) {
+            if(!isChecked) {
                 return Binding.DoNothing;
             }
             if(parameterString == null) {
