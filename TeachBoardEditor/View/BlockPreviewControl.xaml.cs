@@ -25,8 +25,8 @@ namespace TeachBoardEditor.View
 		{
 			// Runs on Loaded so the slider's template has been applied and PART_Track can be
 			// found.
-			var thumb = seekBar.Template.FindName("PART_Track", seekBar) as Track;
-			thumb.Thumb.MouseEnter += SeekSlider_ThumbMouseEnter;
+			var track = seekBar.Template.FindName("PART_Track", seekBar) as Track;
+			track.Thumb.MouseEnter += SeekSlider_ThumbMouseEnter;
 		}
 
 		private void SeekSlider_ThumbMouseEnter(object sender, MouseEventArgs e)
