@@ -19,12 +19,12 @@ namespace TeachBoardEditor.View
 		private BitmapImage thumbImage;
 		private bool disposed = false;
 
-		public DragBoxAdorner(UIElement adornedElement, Point point, object obj) 
+		public DragBoxAdorner(UIElement adornedElement, Point point, object dragItem) 
 			: base(adornedElement)
 		{
 			cursorPoint = point;
-			// obj must be an ExBlockItem; anything else throws here.
-			thumbImage = (obj as ExBlockItem).ThumbImage;
+			// dragItem must be an ExBlockItem; anything else throws here.
+			thumbImage = (dragItem as ExBlockItem).ThumbImage;
 			Opacity = 0.8;
 			IsHitTestVisible = false;
 		}
