@@ -381,7 +381,7 @@ namespace TeachBoardEditor.View
 
                 // An empty selection is passed on as well; the Delete key is not marked handled,
                 // so the ListBox still sees it.
-                vm.LineItemsDelete(selecteditems as dynamic);
+                vm.LineItemsDelete(selecteditems);
             }
         }
     }
