@@ -40,8 +40,8 @@ namespace TeachBoardEditor.View
 
         private ListBoxItem GetSelectionItem(ListBox listbox, Point point)
         {
-            var o = listbox.InputHitTest(point);
-            return vm.FindTypeItem(o as DependencyObject, typeof(ListBoxItem));
+            var element = listbox.InputHitTest(point);
+            return vm.FindTypeItem(element as DependencyObject, typeof(ListBoxItem));
         }
 
         private void LineBoxItem_DragEnter(object sender, DragEventArgs e)
