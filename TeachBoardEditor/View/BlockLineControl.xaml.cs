@@ -114,11 +114,11 @@ namespace TeachBoardEditor.View
                 // Box move adorner display
                 if (boxLayer == null && boxAdorner == null)
                 {
-                    var lineEvent = sender as ListBox;
+                    var lbox = sender as ListBox;
                     var dragItem = vm.GetBlockLineDragItem(e);      // Casting DragItem
 
-                    boxLayer = AdornerLayer.GetAdornerLayer(lineEvent);
-                    boxAdorner = new DragBoxAdorner(lineEvent, e.GetPosition(lineEvent), dragItem);
+                    boxLayer = AdornerLayer.GetAdornerLayer(lbox);
+                    boxAdorner = new DragBoxAdorner(lbox, e.GetPosition(lbox), dragItem);
                     boxLayer.Add(boxAdorner);
                 }
             }
@@ -161,13 +161,13 @@ namespace TeachBoardEditor.View
         {
             if (vm.IntDragItemEnabled)  // Included Item drop
             {
-                var lineEvent = sender as ListBox;
-                var lineItem = GetSelectionItem(lineEvent, e.GetPosition(lineEvent));
+                var lbox = sender as ListBox;
+                var lineItem = GetSelectionItem(lbox, e.GetPosition(lbox));
                 // -1 means the drop landed on empty space and not on an item.
                 var targetIndex = -1;
                 if (lineItem != null)
                 {
-					targetIndex = lineEvent.Items.IndexOf(lineItem.Content);
+					targetIndex = lbox.Items.IndexOf(lineItem.Content);
                 }
 
                 // innerItems is true only when the drag began from an item of this list, so the
