@@ -43,7 +43,7 @@ namespace TeachBoardEditor.View
 			dtTimer.Interval = TimeSpan.FromMilliseconds(System.Windows.Forms.SystemInformation.DoubleClickTime);
 			// When no second touch arrives within the window, the counter resets so the next touch
 			// counts as a first tap again.
-			dtTimer.Tick += (e, i) =>
+			dtTimer.Tick += (s, e) =>
 			{
 				touchCount = 0;
 				dtTimer.Stop();
