@@ -11,10 +11,10 @@ namespace TeachBoardEditor.ViewModel {
         public BlockListItems() {
         }
 
-        public BlockListItems(List<Model.ExBlockItem> i) : base(i) {
+        public BlockListItems(List<Model.ExBlockItem> list) : base(list) {
         }
 
-        public BlockListItems(IEnumerable<Model.ExBlockItem> i) : base(i) {
+        public BlockListItems(IEnumerable<Model.ExBlockItem> collection) : base(collection) {
         }
 
         public void Sort<TKey>(Func<Model.ExBlockItem, TKey> keySelector) {
