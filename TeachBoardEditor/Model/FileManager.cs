@@ -49,12 +49,12 @@ namespace TeachBoardEditor.Model
                 string soType = string.Empty;
                 foreach (var extIter in findExType)
                 {
-                    string tmp = Path.GetExtension(extIter).ToLower();
+                    string ext = Path.GetExtension(extIter).ToLower();
 
-                    if (imageTypeArray.Contains(tmp))
-                        imType = tmp;
-                    if (soundTypeArray.Contains(tmp))
-                        soType = tmp;
+                    if (imageTypeArray.Contains(ext))
+                        imType = ext;
+                    if (soundTypeArray.Contains(ext))
+                        soType = ext;
                 }
 
                 // 파일 타입 체크 후 구조체 추가
