@@ -135,7 +135,7 @@ namespace TeachBoardEditor.ViewModel
 			bool unsupported = false;
 			// The unchecked cast keeps the HRESULT's bit pattern so it compares as a uint.
 			var code = ex != null ? unchecked((uint)ex.ErrorCode) : 0u;
-			if (code == unchecked((uint)0xc00d11ba))
+			if (code == 0xc00d11ba)
 			{
 				unsupported = true;
 			}
