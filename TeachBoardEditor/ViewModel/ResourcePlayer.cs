@@ -200,8 +200,8 @@ namespace TeachBoardEditor.ViewModel
 		void DrawingPrepare()
 		{
 			var drawdata = TeachBoardFileReader.GetDrawingResource(Resource.DrawPath);
-			var imageStream = TeachBoardEditor.Model.ImageExchanger.GetBitmap(Resource.ImagePath);
-			var size = new Size(imageStream.PixelWidth, imageStream.PixelHeight);
+			var image = TeachBoardEditor.Model.ImageExchanger.GetBitmap(Resource.ImagePath);
+			var size = new Size(image.PixelWidth, image.PixelHeight);
 
 			// The reproducer is reused across resources, and only its data and size are reset.
 			if (tbDrawer == null) tbDrawer = new TeachBoardDrawReproducer_DWB(drawdata, size);
@@ -305,8 +305,8 @@ namespace TeachBoardEditor.ViewModel
 			stopwatch.Start();
 
 			var drawData = TeachBoardFileReader.GetDrawingResource(item.DrawPath);
-			var imageStream = TeachBoardEditor.Model.ImageExchanger.GetBitmap(item.ImagePath);
-			var size = new Size(imageStream.PixelWidth, imageStream.PixelHeight);
+			var image = TeachBoardEditor.Model.ImageExchanger.GetBitmap(item.ImagePath);
+			var size = new Size(image.PixelWidth, image.PixelHeight);
 
 			// Uses its own reproducer and bitmaps, separate from any playing instance, and
 			// disposes them before returning.
