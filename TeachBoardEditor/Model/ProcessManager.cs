@@ -81,7 +81,7 @@ namespace TeachBoardEditor.Model
         {
             if (IsWindowVisible(handle))
             {
-                PrintCaptionAndProcess(handle);
+                MaximizeProcessWindow(handle);
             }
 
             // Returning true continues enumeration, so every visible window of the process is
@@ -89,7 +89,7 @@ namespace TeachBoardEditor.Model
             return true;
         }
 
-        private static void PrintCaptionAndProcess(IntPtr handle)
+        private static void MaximizeProcessWindow(IntPtr handle)
         {
             int pid;
             GetWindowThreadProcessId(handle, out pid);
