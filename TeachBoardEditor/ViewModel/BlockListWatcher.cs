@@ -31,7 +31,7 @@ namespace TeachBoardEditor.ViewModel {
             // Only file-name changes are watched, so content edits raise no events.
             NotifyFilter = NotifyFilters.FileName;
             Filter = "*.*";
-            uitaskScheduler = TaskScheduler.FromCurrentSynchronizationContext(); ;
+            uitaskScheduler = TaskScheduler.FromCurrentSynchronizationContext();
 
             this.Created += BlockListWatcher_Created;
             this.Changed += BlockListWatcher_Changed;
