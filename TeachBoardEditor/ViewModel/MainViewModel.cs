@@ -17,6 +17,7 @@ using System.Windows.Threading;
 using TB3_Class;
 using TB3_System.ViewModels;
 using TeachBoard.Data;
+using TeachBoard.Decode;
 using TeachBoard.Encode;
 using TeachBoardEditor.Model;
 using TeachBoardEditor.Properties;
@@ -1133,7 +1134,7 @@ namespace TeachBoardEditor.ViewModel
 			}
 
 			var layers = new[] { background, PreviewActual as BitmapSource, PreviewInterim as BitmapSource, PreviewCursor as BitmapSource };
-			var merged = ImageExchanger.BitmapMerge(background.PixelWidth, background.PixelHeight, 96, layers.Where(l => l != null).ToArray());
+			var merged = ImageExchanger.BitmapMerge(background.PixelWidth, background.PixelHeight, TeachBoardDrawReproducer.DPI_DEFAULT, layers.Where(l => l != null).ToArray());
 			string path = FileManager.SaveAsFile(Text(EditorMessage.ShotTitle), player.Resource.FileName + ".png",
 				string.Format(EditorCommon.ImageFilter, Text(EditorMessage.ShotFilter)));
 			if (!string.IsNullOrEmpty(path))
