@@ -75,10 +75,9 @@ namespace TeachBoardEditor
                 AppCulture = CultureInfo.GetCultureInfo(1033);
             }
 
-            string[] args = e.Args;
             // The first argument that parses as an LCID number or a culture name wins; invalid
             // ones are skipped and later ones ignored.
-            foreach( var arg in args )
+            foreach( var arg in e.Args )
             {
                 try
                 {
