@@ -17,7 +17,7 @@ namespace TeachBoard.Common.Sound
             public int Layer;
             public int Rate;
             public int Sampling;
-            public int Pudding;
+            public int Padding;
         }
 
         /// <summary>
@@ -66,13 +66,13 @@ namespace TeachBoard.Common.Sound
         {
             List<int> Rates = new List<int>();
             int rate;
-            int PaddingSize;
+            int FrameSize;
             int WorkByte;
             int SamplingRate;
-            MP3_INFO obj;
+            MP3_INFO header;
             try
             {
-                obj = new MP3_INFO();
+                header = new MP3_INFO();
                 int filesize = mp3size;
                 using (MemoryStream mp3 = new MemoryStream(mp3Data))
                 {
@@ -84,44 +84,44 @@ namespace TeachBoard.Common.Sound
                             mp3r.ReadByte();
 
                             WorkByte = (mp3r.ReadByte());
-                            obj.Id = (WorkByte & 0x18) / 8;
+                            header.Id = (WorkByte & 0x18) / 8;
                             // Version value 1 is reserved in MPEG headers; 2 (MPEG-2) and 3
                             // (MPEG-1) index the tables through Id - 2, and 0 (MPEG-2.5) uses the
                             // MPEG-2 row at half the sampling rate.
-                            if (obj.Id == 1)
+                            if (header.Id == 1)
                             {
                                 throw(new FormatException());
                             }
 
-                            obj.Layer = (WorkByte & 0x06) / 2;
+                            header.Layer = (WorkByte & 0x06) / 2;
 
                             WorkByte = (mp3r.ReadByte());
-                            obj.Rate = (WorkByte & 0xf0) / 16;
-                            obj.Sampling = (WorkByte & 0x0c) / 4;
-                            obj.Pudding = (WorkByte & 0x02) / 2;
+                            header.Rate = (WorkByte & 0xf0) / 16;
+                            header.Sampling = (WorkByte & 0x0c) / 4;
+                            header.Padding = (WorkByte & 0x02) / 2;
 
                             // A rate or layer index outside the tables throws, and the method
                             // then returns NaN.
-                            int ver = (obj.Id == 0) ? 0 : obj.Id - 2;
-                            rate = Exc_Bitrate[ver, obj.Layer - 1, obj.Rate - 1];
+                            int ver = (header.Id == 0) ? 0 : header.Id - 2;
+                            rate = Exc_Bitrate[ver, header.Layer - 1, header.Rate - 1];
                             Rates.Add(rate);
 
-                            SamplingRate = Exc_Sampling[ver, obj.Sampling] / ((obj.Id == 0) ? 2 : 1);
+                            SamplingRate = Exc_Sampling[ver, header.Sampling] / ((header.Id == 0) ? 2 : 1);
                             // Frame length in bytes, e.g. 1152 * 128 * 1000 / 8 / 44100 = 417,
                             // plus the padding bit.
-                            PaddingSize = (int)((Exc_SampleNum[ver, obj.Layer - 1] * rate * 1000) / 8 / (SamplingRate)) + obj.Pudding;
+                            FrameSize = (int)((Exc_SampleNum[ver, header.Layer - 1] * rate * 1000) / 8 / (SamplingRate)) + header.Padding;
 
                             // Layer I counts four-byte slots: 12 * bitrate / sampling rate slots plus
                             // the padding slot.
-                            if (obj.Layer == 3)
+                            if (header.Layer == 3)
                             {
-                                PaddingSize = (12 * rate * 1000 / SamplingRate + obj.Pudding) * 4;
+                                FrameSize = (12 * rate * 1000 / SamplingRate + header.Padding) * 4;
                             }
 
                             // Three header bytes were already read, so this skips the rest of the
                             // frame.
-                            mp3r.ReadBytes(PaddingSize - 3);
-                            filesize = filesize - PaddingSize;
+                            mp3r.ReadBytes(FrameSize - 3);
+                            filesize = filesize - FrameSize;
                         } while ((0 < (filesize - 4)));
                     }
                 }
