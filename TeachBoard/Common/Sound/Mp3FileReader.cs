@@ -109,7 +109,7 @@ namespace TeachBoard.Common.Sound
                             SamplingRate = Exc_Sampling[ver, header.Sampling] / ((header.Id == 0) ? 2 : 1);
                             // Frame length in bytes, e.g. 1152 * 128 * 1000 / 8 / 44100 = 417,
                             // plus the padding bit.
-                            FrameSize = (int)((Exc_SampleNum[ver, header.Layer - 1] * rate * 1000) / 8 / (SamplingRate)) + header.Padding;
+                            FrameSize = ((Exc_SampleNum[ver, header.Layer - 1] * rate * 1000) / 8 / (SamplingRate)) + header.Padding;
 
                             // Layer I counts four-byte slots: 12 * bitrate / sampling rate slots plus
                             // the padding slot.
@@ -128,9 +128,7 @@ namespace TeachBoard.Common.Sound
 
                 // Bits divided by the average kbit/s gives milliseconds, e.g. 1,000,000 bytes at
                 // 128 gives 62,500.
-                double totalbit = (mp3size * 8) / (Rates.Average());
-
-                return totalbit;
+                return (mp3size * 8) / (Rates.Average());
             }
             catch (Exception exc)
             {
