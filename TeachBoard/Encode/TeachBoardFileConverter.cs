@@ -65,7 +65,7 @@ namespace TeachBoard.Encode
         };
 
         //protected 메서드
-        protected virtual void OnEncodeCompletion(EncodeElapsedEventArgs e) => EncodeElapsed?.Invoke(this, e);
+        protected virtual void OnEncodeElapsed(EncodeElapsedEventArgs e) => EncodeElapsed?.Invoke(this, e);
         protected virtual void OnEncodeCompletion(EncodeCompletionEventArgs e) => EncodeCompletion?.Invoke(this, e);
 
         /// <summary>
@@ -155,7 +155,7 @@ namespace TeachBoard.Encode
                     {
                         Task.Factory.StartNew(() =>
                         {
-                            OnEncodeCompletion(new EncodeElapsedEventArgs(EncodeState.Start));
+                            OnEncodeElapsed(new EncodeElapsedEventArgs(EncodeState.Start));
                         }, CancellationToken.None, TaskCreationOptions.None, uitaskScheduler).Wait();
 
                         try
@@ -164,7 +164,7 @@ namespace TeachBoard.Encode
                             maxCount = ResourcesCount;
                             Task.Factory.StartNew(() =>
                             {
-                                OnEncodeCompletion(new EncodeElapsedEventArgs(EncodeState.Import, 0.0, maxCount));
+                                OnEncodeElapsed(new EncodeElapsedEventArgs(EncodeState.Import, 0.0, maxCount));
                             }, CancellationToken.None, TaskCreationOptions.None, uitaskScheduler).Wait();
 
                             for (int i = 0; i < ResourcesCount; i++)
@@ -174,7 +174,7 @@ namespace TeachBoard.Encode
                                 ResourceWriting(bw, i);
                                 Task.Factory.StartNew(() =>
                                 {
-                                    OnEncodeCompletion(new EncodeElapsedEventArgs(EncodeState.Import, i + 1, maxCount));
+                                    OnEncodeElapsed(new EncodeElapsedEventArgs(EncodeState.Import, i + 1, maxCount));
                                 }, CancellationToken.None, TaskCreationOptions.None, uitaskScheduler).Wait();
                             }
 
@@ -195,7 +195,7 @@ namespace TeachBoard.Encode
                                     value += readbytes;
                                     Task.Factory.StartNew(() =>
                                     {
-                                        OnEncodeCompletion(new EncodeElapsedEventArgs(EncodeState.Export, value, maxbytes));
+                                        OnEncodeElapsed(new EncodeElapsedEventArgs(EncodeState.Export, value, maxbytes));
                                     }, CancellationToken.None, TaskCreationOptions.None, uitaskScheduler).Wait();
                                 }
                             }
@@ -459,7 +459,7 @@ namespace TeachBoard.Encode
         {
             Task.Factory.StartNew(() =>
             {
-                OnEncodeCompletion(new EncodeElapsedEventArgs(EncodeState.Import, blockNumber + (double)current / length, ResourcesCount));
+                OnEncodeElapsed(new EncodeElapsedEventArgs(EncodeState.Import, blockNumber + (double)current / length, ResourcesCount));
             }, CancellationToken.None, TaskCreationOptions.None, uitaskScheduler).Wait();
         }
 
