@@ -408,7 +408,7 @@ namespace TeachBoard.Encode
                 return PAUSE_NUMBER + idx;
             }
 
-            return 100 + idx;
+            return USUALLY_NUMBER + idx;
         }
 
         //리소스 쓰기
