@@ -339,7 +339,7 @@ namespace TeachBoard.Encode {
 
 			for (int i = 0; i < chapterList.Count; i++) {
 				if (!string.IsNullOrEmpty(chapterList[i])) {
-					int value = (pauseList[i]?PAUSE_NUMBER:100)+i;
+					int value = (pauseList[i]?PAUSE_NUMBER:USUALLY_NUMBER)+i;
 					chapters.Add($"[{idx.ToString()}]{Environment.NewLine}Name={chapterList[i]}{Environment.NewLine}Index={value}{Environment.NewLine}");
 					idx++;
 				}
@@ -357,7 +357,7 @@ namespace TeachBoard.Encode {
 			List<string> sequences = new List<string>();
 
 			for(int i=0;i<pauseList.Count;i++) {
-				int value = (pauseList[i] ? PAUSE_NUMBER : 100) + i;
+				int value = (pauseList[i] ? PAUSE_NUMBER : USUALLY_NUMBER) + i;
 				sequences.Add($"{value}{Environment.NewLine}{sequence[i].BackgroundName}{Environment.NewLine}{sequence[i].DrawingName}{Environment.NewLine}{sequence[i].SoundName}{Environment.NewLine}");
 			}
 
