@@ -1119,43 +1119,43 @@ namespace TeachBoard.Decode
             // cursors use fixed rects from y 224 onward, whatever the color.
             switch (command & PI_MASK)
             {
-                case 0x01000000:
+                case PI_CURSOR:
                     rc = new Int32Rect(32, GetCripPoint(command), 32, 32);
                     break;
-                case 0x02000000:
+                case PI_MAGIC:
                     rc = new Int32Rect(0, GetCripPoint(command), 32, 32);
                     break;
-                case 0x03000000:
+                case PI_RINGMAGIC:
                     rc = new Int32Rect(96, GetCripPoint(command), 32, 32);
                     break;
-                case 0x04000000:
+                case PI_CHALK:
                     rc = new Int32Rect(64, GetCripPoint(command), 32, 32);
                     break;
-                case 0x05000000:
+                case PI_RINGCHALK:
                     rc = new Int32Rect(128, GetCripPoint(command), 32, 32);
                     break;
-                case 0x06000000:
+                case PI_RULER:
                     rc = new Int32Rect(160, GetCripPoint(command), 32, 32);
                     break;
-                case 0x07000000:
+                case PI_ERASER_M:
                     rc = new Int32Rect(0, 224, 62, 36);
                     break;
-                case 0x08000000:
+                case PI_ERASER_S:
                     rc = new Int32Rect(124, 224, 31, 19);
                     break;
-                case 0x09000000:
+                case PI_RAFEL_M:
                     rc = new Int32Rect(62, 224, 62, 38);
                     break;
-                case 0x0A000000:
+                case PI_RAFEL_S:
                     rc = new Int32Rect(155, 224, 31, 19);
                     break;
-                case 0x0B000000:
+                case PI_MINIERASER_L:
                     rc = new Int32Rect(124, 243, 16, 16);
                     break;
-                case 0x0C000000:
+                case PI_MINIERASER_M:
                     rc = new Int32Rect(140, 243, 8, 8);
                     break;
-                case 0x0D000000:
+                case PI_MINIERASER_S:
                     rc = new Int32Rect(148, 243, 4, 4);
                     break;
             }
@@ -1177,25 +1177,25 @@ namespace TeachBoard.Decode
             // black fallback in GetBrusheColor.
             switch (command & PC_MASK)
             {
-                case 0x100:
+                case PC_BLACK:
                     rc = 64;
                     break;
-                case 0x200:
+                case PC_RED:
                     rc = 0;
                     break;
-                case 0x300:
+                case PC_BLUE:
                     rc = 32;
                     break;
-                case 0x400:
+                case PC_GREEN:
                     rc = 96;
                     break;
-                case 0x500:
+                case PC_WHITE:
                     rc = 160;
                     break;
-                case 0x600:
+                case PC_YELLOW:
                     rc = 128;
                     break;
-                case 0x700:
+                case PC_PINK:
                     rc = 192;
                     break;
                 default:
@@ -1219,25 +1219,25 @@ namespace TeachBoard.Decode
             // Any type outside the eraser cases returns Size.Empty.
             switch (type & PI_MASK)
             {
-                case 0x07000000:
+                case PI_ERASER_M:
                     rcs = new Size(62, 38);
                     break;
-                case 0x08000000:
+                case PI_ERASER_S:
                     rcs = new Size(31, 19);
                     break;
-                case 0x09000000:
+                case PI_RAFEL_M:
                     rcs = new Size(62, 38);
                     break;
-                case 0x0A000000:
+                case PI_RAFEL_S:
                     rcs = new Size(31, 19);
                     break;
-                case 0x0B000000:
+                case PI_MINIERASER_L:
                     rcs = new Size(16, 16);
                     break;
-                case 0x0C000000:
+                case PI_MINIERASER_M:
                     rcs = new Size(8, 8);
                     break;
-                case 0x0D000000:
+                case PI_MINIERASER_S:
                     rcs = new Size(4, 4);
                     break;
                 default:
@@ -1261,25 +1261,25 @@ namespace TeachBoard.Decode
             // Unknown color bits fall back to black, the same as 0x100.
             switch (type & PC_MASK)
             {
-                case 0x100:
+                case PC_BLACK:
                     col = Colors.Black;
                     break;
-                case 0x200:
+                case PC_RED:
                     col = Colors.Red;
                     break;
-                case 0x300:
+                case PC_BLUE:
                     col = Colors.Blue;
                     break;
-                case 0x400:
+                case PC_GREEN:
                     col = Colors.Green;
                     break;
-                case 0x500:
+                case PC_WHITE:
                     col = Colors.White;
                     break;
-                case 0x600:
+                case PC_YELLOW:
                     col = Colors.Yellow;
                     break;
-                case 0x700:
+                case PC_PINK:
                     col = Color.FromArgb(255, 255, 29, 255);
                     break;
                 default:
@@ -1303,13 +1303,13 @@ namespace TeachBoard.Decode
             // Unknown size bits fall back to 4, the same as 0x20000.
             switch (type & PS_MASK)
             {
-                case 0x10000:
+                case PS_SMALL:
                     size = 2;
                     break;
-                case 0x20000:
+                case PS_NORMAL:
                     size = 4;
                     break;
-                case 0x30000:
+                case PS_LARGE:
                     size = 8;
                     break;
                 default:
