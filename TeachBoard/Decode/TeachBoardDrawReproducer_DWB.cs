@@ -965,52 +965,52 @@ namespace TeachBoard.Decode
             switch (command & PI_MASK)
             {
                 //黒ペン左下通常描画
-                case 0x01000000:
+                case PI_CURSOR:
                     ret = new Rectangle(32, GetCripPoint(command), 32, 32);
                     break;
                 //黒ペン左下通常描画
-                case 0x02000000:
+                case PI_MAGIC:
                     ret = new Rectangle(0, GetCripPoint(command), 32, 32);
                     break;
                 //黒ペン右下通常描画
-                case 0x03000000:
+                case PI_RINGMAGIC:
                     ret = new Rectangle(96, GetCripPoint(command), 32, 32);
                     break;
                 //黒ペン右下通常描画
-                case 0x04000000:
+                case PI_CHALK:
                     ret = new Rectangle(64, GetCripPoint(command), 32, 32);
                     break;
                 //黒ペン左上通常描画
-                case 0x05000000:
+                case PI_RINGCHALK:
                     ret = new Rectangle(128, GetCripPoint(command), 32, 32);
                     break;
                 //黒ペン右上通常描画
-                case 0x06000000:
+                case PI_RULER:
                     ret = new Rectangle(160, GetCripPoint(command), 32, 32);
                     break;
                 //消しゴム左下複写消去
-                case 0x07000000:
+                case PI_ERASER_M:
                     ret = new Rectangle(0, 224, 62, 36);
                     break;
                 //消しゴム左下複写消去
-                case 0x08000000:
+                case PI_ERASER_S:
                     ret = new Rectangle(124, 224, 31, 19);
                     break;
                 //消しゴム右下
-                case 0x09000000:
+                case PI_RAFEL_M:
                     ret = new Rectangle(62, 224, 62, 38);
                     break;
                 //消しゴム右下
-                case 0x0A000000:
+                case PI_RAFEL_S:
                     ret = new Rectangle(155, 224, 31, 19);
                     break;
-                case 0x0B000000:
+                case PI_MINIERASER_L:
                     ret = new Rectangle(124, 243, 16, 16);
                     break;
-                case 0x0C000000:
+                case PI_MINIERASER_M:
                     ret = new Rectangle(140, 243, 8, 8);
                     break;
-                case 0x0D000000:
+                case PI_MINIERASER_S:
                     ret = new Rectangle(148, 243, 4, 4);
                     break;
             }
@@ -1030,31 +1030,31 @@ namespace TeachBoard.Decode
             switch (command & PC_MASK)
             {
                 //黒ペン
-                case 0x00000100:
+                case PC_BLACK:
                     ret = 64;
                     break;
                 //赤ペン
-                case 0x00000200:
+                case PC_RED:
                     ret = 0;
                     break;
                 //青ペン
-                case 0x00000300:
+                case PC_BLUE:
                     ret = 32;
                     break;
                 //緑ペン
-                case 0x00000400:
+                case PC_GREEN:
                     ret = 96;
                     break;
                 //白ペン
-                case 0x00000500:
+                case PC_WHITE:
                     ret = 160;
                     break;
                 //黄ペン
-                case 0x00000600:
+                case PC_YELLOW:
                     ret = 128;
                     break;
                 //ピンクペン
-                case 0x00000700:
+                case PC_PINK:
                     ret = 192;
                     break;
                 //黒ペン
@@ -1079,19 +1079,19 @@ namespace TeachBoard.Decode
             switch (type & PI_MASK)
             {
                     //消しゴム左下通常消去
-                case 0x07000000: case 0x09000000:
+                case PI_ERASER_M: case PI_RAFEL_M:
                     ret = new Size(62, 38);
                     break;
-                case 0x08000000: case 0x0A000000:
+                case PI_ERASER_S: case PI_RAFEL_S:
                     ret = new Size(31, 19);
                     break;
-                case 0x0B000000:
+                case PI_MINIERASER_L:
                     ret = new Size(16, 16);
                     break;
-                case 0x0C000000:
+                case PI_MINIERASER_M:
                     ret = new Size(8, 8);
                     break;
-                case 0x0D000000:
+                case PI_MINIERASER_S:
                     ret = new Size(4, 4);
                     break;
                 default:
@@ -1110,31 +1110,31 @@ namespace TeachBoard.Decode
             switch (type & PC_MASK)
             {
                 //黒
-                case 0x00000100:
+                case PC_BLACK:
                     ret = Color.Black;
                     break;
                 //赤
-                case 0x00000200:
+                case PC_RED:
                     ret = Color.Red;
                     break;
                 //青
-                case 0x00000300:
+                case PC_BLUE:
                     ret = Color.Blue;
                     break;
                 //緑
-                case 0x00000400:
+                case PC_GREEN:
                     ret = Color.Green;
                     break;
                 //白
-                case 0x00000500:
+                case PC_WHITE:
                     ret = Color.White;
                     break;
                 //黄
-                case 0x00000600:
+                case PC_YELLOW:
                     ret = Color.Yellow;
                     break;
                 //ピンク
-                case 0x00000700:
+                case PC_PINK:
                     ret = Color.FromArgb(255, 255, 29, 255);
                     break;
                 default:
@@ -1154,15 +1154,15 @@ namespace TeachBoard.Decode
             switch (type & PS_MASK)
             {
                 //小(2px)
-                case 0x00010000:
+                case PS_SMALL:
                     ret = 2;
                     break;
                 //中(4px)
-                case 0x00020000:
+                case PS_NORMAL:
                     ret = 4;
                     break;
                 //大(8px)
-                case 0x00030000:
+                case PS_LARGE:
                     ret = 8;
                     break;
                 //指定なし
