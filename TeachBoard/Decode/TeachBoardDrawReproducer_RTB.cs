@@ -651,43 +651,43 @@ namespace TeachBoard.Decode {
 
                 Rect exrect = Rect.Empty;
                 switch (exdraw.Command & PI_MASK) {
-                    case 0x1000000:
+                    case PI_CURSOR:
                         exrect = new Rect(32, GetCripPoint(exdraw.Command), 32, 32);
                         break;
-                    case 0x2000000:
+                    case PI_MAGIC:
                         exrect = new Rect(0, GetCripPoint(exdraw.Command), 32, 32);
                         break;
-                    case 0x3000000:
+                    case PI_RINGMAGIC:
                         exrect = new Rect(96, GetCripPoint(exdraw.Command), 32, 32);
                         break;
-                    case 0x4000000:
+                    case PI_CHALK:
                         exrect = new Rect(64, GetCripPoint(exdraw.Command), 32, 32);
                         break;
-                    case 0x5000000:
+                    case PI_RINGCHALK:
                         exrect = new Rect(128, GetCripPoint(exdraw.Command), 32, 32);
                         break;
-                    case 0x6000000:
+                    case PI_RULER:
                         exrect = new Rect(160, GetCripPoint(exdraw.Command), 32, 32);
                         break;
-                    case 0x7000000:
+                    case PI_ERASER_M:
                         exrect = new Rect(0, 224, 62, 36);
                         break;
-                    case 0x8000000:
+                    case PI_ERASER_S:
                         exrect = new Rect(124, 224, 31, 19);
                         break;
-                    case 0x9000000:
+                    case PI_RAFEL_M:
                         exrect = new Rect(62, 224, 62, 38);
                         break;
-                    case 0xa000000:
+                    case PI_RAFEL_S:
                         exrect = new Rect(155, 224, 31, 19);
                         break;
-                    case 0xb000000:
+                    case PI_MINIERASER_L:
                         exrect = new Rect(124, 243, 16, 16);
                         break;
-                    case 0xc000000:
+                    case PI_MINIERASER_M:
                         exrect = new Rect(140, 243, 8, 8);
                         break;
-                    case 0xd000000:
+                    case PI_MINIERASER_S:
                         exrect = new Rect(148, 243, 4, 4);
                         break;
                 }
@@ -846,25 +846,25 @@ namespace TeachBoard.Decode {
             // the black fallback in GetBrusheColor.
             int cripPoint = -1;
             switch (dwtype & PC_MASK) {
-                case 0x100:
+                case PC_BLACK:
                     cripPoint = 64;
                     break;
-                case 0x200:
+                case PC_RED:
                     cripPoint = 0;
                     break;
-                case 0x300:
+                case PC_BLUE:
                     cripPoint = 32;
                     break;
-                case 0x400:
+                case PC_GREEN:
                     cripPoint = 96;
                     break;
-                case 0x500:
+                case PC_WHITE:
                     cripPoint = 160;
                     break;
-                case 0x600:
+                case PC_YELLOW:
                     cripPoint = 128;
                     break;
-                case 0x700:
+                case PC_PINK:
                     cripPoint = 192;
                     break;
                 default:
@@ -879,25 +879,25 @@ namespace TeachBoard.Decode {
             // Erased area per eraser kind; any other kind gives Size.Empty.
             Size madSize;
             switch (type & PI_MASK) {
-                case 0x7000000:
+                case PI_ERASER_M:
                     madSize = new Size(62, 38);
                     break;
-                case 0x8000000:
+                case PI_ERASER_S:
                     madSize = new Size(31, 19);
                     break;
-                case 0x9000000:
+                case PI_RAFEL_M:
                     madSize = new Size(62, 38);
                     break;
-                case 0xa000000:
+                case PI_RAFEL_S:
                     madSize = new Size(31, 19);
                     break;
-                case 0xb000000:
+                case PI_MINIERASER_L:
                     madSize = new Size(16, 16);
                     break;
-                case 0xc000000:
+                case PI_MINIERASER_M:
                     madSize = new Size(8, 8);
                     break;
-                case 0xd000000:
+                case PI_MINIERASER_S:
                     madSize = new Size(4, 4);
                     break;
 
@@ -912,25 +912,25 @@ namespace TeachBoard.Decode {
         private Color GetBrusheColor(uint type) {
             Color madColor;
             switch (type & PC_MASK) {
-                case 0x100:
+                case PC_BLACK:
                     madColor = Colors.Black;
                     break;
-                case 0x200:
+                case PC_RED:
                     madColor = Colors.Red;
                     break;
-                case 0x300:
+                case PC_BLUE:
                     madColor = Colors.Blue;
                     break;
-                case 0x400:
+                case PC_GREEN:
                     madColor = Colors.Green;
                     break;
-                case 0x500:
+                case PC_WHITE:
                     madColor = Colors.White;
                     break;
-                case 0x600:
+                case PC_YELLOW:
                     madColor = Colors.Yellow;
                     break;
-                case 0x700:
+                case PC_PINK:
                     madColor = Color.FromArgb(255, 255, 29, 255);
                     break;
                 default: //ペン色指定が存在しない場合黒色を指定
@@ -945,13 +945,13 @@ namespace TeachBoard.Decode {
             // Unknown width bits fall back to 4, the middle width.
             int thickness;
             switch (type & PS_MASK) {
-                case 0x10000:
+                case PS_SMALL:
                     thickness = 2;
                     break;
-                case 0x20000:
+                case PS_NORMAL:
                     thickness = 4;
                     break;
-                case 0x30000:
+                case PS_LARGE:
                     thickness = 8;
                     break;
                 default:
