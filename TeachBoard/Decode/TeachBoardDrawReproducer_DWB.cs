@@ -550,7 +550,7 @@ namespace TeachBoard.Decode
         {
             // One sample index per 10 ms, truncated. Millis {1509, 3000} become {150, 300}; with
             // PmdCount 200 the end is clamped to 199.
-            var range = new int[] { (int)(millis[0] / 10), (int)(millis[1] / 10) };
+            var range = new int[] { millis[0] / 10, millis[1] / 10 };
             if (!(range[0] < PmdCount)) range[0] = PmdCount - 1;
             if (!(range[1] < PmdCount)) range[1] = PmdCount - 1;
 
