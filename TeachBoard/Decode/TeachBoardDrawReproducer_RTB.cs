@@ -571,9 +571,7 @@ namespace TeachBoard.Decode {
                     .Take(range[1] - range[0]).ToArray();
             if (streamData.Length == 0) return null;
 
-            var drawingVisual = DrawReproducer(streamData, seeking);
-
-            return drawingVisual;
+            return DrawReproducer(streamData, seeking);
         }
 
         /// <summary>
