@@ -11,7 +11,7 @@ namespace TeachBoard.Tests.TB3Class
 {
     public class DecodeTests
     {
-        // Import as 008 does it (MainWindow.6.xaml.cs, first pass, flag 1): backgrounds and Init.CLD
+        // Import as 008 does it (MainWindow.Recording.cs, first pass, flag 1): backgrounds and Init.CLD
         // into the work folder; drawings and voices are skipped (voice needs Windows' ACM codec).
         [Fact]
         public void ExpandWritesBackgroundsAndInitCldOfAnEncodedFile()

@@ -11,7 +11,7 @@ namespace TeachBoard.Tests.TB3Class
         [Fact]
         public void FindsTextsOfTheShippedLanguageFile()
         {
-            // the main window's section, as MainWindow.5 loads it
+            // the main window's section, as MainWindow.DrawingTools.cs loads it
             TB_Localize main = new TB_Localize("1000");
             Assert.NotEqual("", main.StatusAndControlMessageSearch("C", 0, null));
             Assert.NotEqual("", main.StatusAndControlMessageSearch("T", 47));
@@ -103,7 +103,7 @@ namespace TeachBoard.Tests.TB3Class
             File.WriteAllText(Path.Combine(systemFolder, "app.ico"), "x");
             File.WriteAllText(Path.Combine(systemFolder, "Data", "tb3class-test.TB3_IMG"), "ui image");
 
-            // MainWindow.5 when TB3_System_Initialize fails
+            // MainWindow.DrawingTools.cs when TB3_System_Initialize fails
             TB_Base tbBase = new TB_Base();
             Assert.True(tbBase.SystemDataDelete(""));
             tbBase.LogFile("error.");
