@@ -34,9 +34,9 @@ namespace TB3_System
         /// <param name="point">座標情報</param>
         public void InputDeviceRightButtonUp(System.Windows.Point point)
         {
-            int shapeType = (int)DrawingShapeTable[productionBar.ShapeListBox01.SelectedIndex];
-            int penSize = (int)DrawingSizeTable[productionBar.PenSizeListBox.SelectedIndex];
-            int penColorType = (int)DrawingColorTable[productionBar.PenColorListBox.SelectedIndex];
+            int shapeType = DrawingShapeTable[productionBar.ShapeListBox01.SelectedIndex];
+            int penSize = DrawingSizeTable[productionBar.PenSizeListBox.SelectedIndex];
+            int penColorType = DrawingColorTable[productionBar.PenColorListBox.SelectedIndex];
 
             // With shapeType 6, a right-button release after exactly one drag or click starts the
             // shape at this point and records it.
@@ -98,7 +98,7 @@ namespace TB3_System
         /// </summary>
         private void ReturnfromEraser()
         {
-            int shapeType = (int)DrawingShapeTable[productionBar.ShapeListBox01.SelectedIndex];
+            int shapeType = DrawingShapeTable[productionBar.ShapeListBox01.SelectedIndex];
 
             if (shapeType >= 8 && shapeType <= 10)
             {
@@ -276,10 +276,10 @@ namespace TB3_System
             }
             else if (App.tbBlockManage.captureMode > 0)
             {
-                int shapeType = (int)DrawingShapeTable[productionBar.ShapeListBox01.SelectedIndex];
-                int penSize = (int)DrawingSizeTable[productionBar.PenSizeListBox.SelectedIndex];
-                int penColorType = (int)DrawingColorTable[productionBar.PenColorListBox.SelectedIndex];
-                int gridGuideType = (int)DrawingGuideTable[productionBar.GuideGridListBox.SelectedIndex];
+                int shapeType = DrawingShapeTable[productionBar.ShapeListBox01.SelectedIndex];
+                int penSize = DrawingSizeTable[productionBar.PenSizeListBox.SelectedIndex];
+                int penColorType = DrawingColorTable[productionBar.PenColorListBox.SelectedIndex];
+                int gridGuideType = DrawingGuideTable[productionBar.GuideGridListBox.SelectedIndex];
 
                 // While the left button is held, tool keys are ignored so the tool cannot change
                 // in the middle of a stroke.
@@ -631,9 +631,9 @@ namespace TB3_System
             // The checkbox state is stored first because the cursor builder below reads it.
             App.tbBlockManage.productionBarCursorViewVisibleStatus = (bool)((CheckBox)sender).IsChecked;
 
-            int shapeType = (int)DrawingShapeTable[productionBar.ShapeListBox01.SelectedIndex];
-            int penSize = (int)DrawingSizeTable[productionBar.PenSizeListBox.SelectedIndex];
-            int penColorType = (int)DrawingColorTable[productionBar.PenColorListBox.SelectedIndex];
+            int shapeType = DrawingShapeTable[productionBar.ShapeListBox01.SelectedIndex];
+            int penSize = DrawingSizeTable[productionBar.PenSizeListBox.SelectedIndex];
+            int penColorType = DrawingColorTable[productionBar.PenColorListBox.SelectedIndex];
 
             if (App.tbBlockManage.productionBarCursorViewVisibleStatus)
             {
@@ -858,7 +858,7 @@ namespace TB3_System
         private void CursorSwitching_Click(object sender, RoutedEventArgs e)
         {
 
-            int shapeType = (int)DrawingShapeTable[productionBar.ShapeListBox01.SelectedIndex];
+            int shapeType = DrawingShapeTable[productionBar.ShapeListBox01.SelectedIndex];
             
             // This menu toggle works like the right-button handler. From shapeType 8 to 10 it
             // restores the saved index, or goes to index 10 and raises the selection handler by
