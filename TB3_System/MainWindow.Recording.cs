@@ -81,7 +81,7 @@ namespace TB3_System {
             case "Button104": //グリーンバック
 
                 //画像キャプチャ
-                if(!App.tbBlockManage.ScreenCapture(3, Color.FromArgb((byte)255, (byte)59, (byte)93, (byte)95), true, false)) {
+                if(!App.tbBlockManage.ScreenCapture(3, Color.FromArgb(255, 59, 93, 95), true, false)) {
 
                     //マウスカーソルを戻す
                     Mouse.OverrideCursor = tmpCursor;
