@@ -9,7 +9,7 @@ namespace TB3_System
   /// </summary>
   public partial class BlocksWindow : Window
   {
-    private dynamic vm { get { return (dynamic)this.DataContext; } }
+    private dynamic vm { get { return this.DataContext; } }
     public string BlockPath { get; set; }
 
     public BlocksWindow(string blkpath)
