@@ -110,8 +110,7 @@ namespace TB3_System.ViewModels
             img.Freeze();
             this.BackImage = img;
 
-            Size resolution;
-            this.BlockResolution = resolution = new Size(this.BackImage.PixelWidth, this.BackImage.PixelHeight);
+            this.BlockResolution = new Size(this.BackImage.PixelWidth, this.BackImage.PixelHeight);
 
             this.DrawImage = ReadDrawImage(tboreader);
         }
