@@ -876,7 +876,6 @@ namespace TB3_System {
         /// 再開処理
         /// </summary>
         void ResumeProcessing() {
-            int productMode = App.tbBase.productionMode;
             App.tbBlockManage.Resume();
         }
 
