@@ -291,7 +291,7 @@ namespace TB3_System
 
             this.BlockImpoert = false;
 
-            this.controlModeStatusFlag = 0;
+            this.controlModeStatusFlag = ControlMode.NoneImportMode;
             this._productState = ProductTypes.None;
         }
         /// <summary>
@@ -693,7 +693,7 @@ namespace TB3_System
         {
             // Reset to the idle state: the status flag is cleared, and every recording, playback,
             // save and undo control is hidden before the enabled entry buttons are shown again.
-            this.controlModeStatusFlag = 0;
+            this.controlModeStatusFlag = ControlMode.NoneImportMode;
             this.BlockImpoert = false;  // ブロック取込有り無しフラグ設定
 
             int leftMargin = 6;

@@ -35,7 +35,7 @@ namespace TB3_System
 
             // Each layout method stores its own number here (1 to 6), so other code can tell which
             // mode the bar is in.
-            controlModeStatusFlag = 1;
+            controlModeStatusFlag = ControlMode.PlaySelectMode;
 
             int x;
             int y = 6;
@@ -218,7 +218,7 @@ namespace TB3_System
                 productionBar.Button160.Visibility = Visibility.Hidden;//録音ボタン
             }
 
-            controlModeStatusFlag = 2;
+            controlModeStatusFlag = ControlMode.RecordMode;
 
             int x;
             int y = 6;
@@ -448,7 +448,7 @@ namespace TB3_System
             productionBar.Button157.Visibility = Visibility.Hidden;//シーケンサ変更
             productionBar.Button158.Visibility = Visibility.Hidden;//シーケンサ変更2
 
-            controlModeStatusFlag = 4;
+            controlModeStatusFlag = ControlMode.MemberEditMode;
 
             DrawingToolVisible(true);
 

@@ -28,7 +28,7 @@ namespace TB3_System {
 			productionBar.Button152.Visibility = Visibility.Hidden;
 			productionBar.Button153.Visibility = Visibility.Hidden;
 			//
-			controlModeStatusFlag = 7;/*0007*/
+			controlModeStatusFlag = ControlMode.PresentationMode;/*0007*/
 			int marginLeft = 6;
 			int marginLeftP = 6;
 			int marginLeftS = marginLeft + 1;

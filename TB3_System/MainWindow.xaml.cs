@@ -34,7 +34,7 @@ namespace TB3_System
         private BitmapImage[] gridGuideIcon = null;
 
         private byte productionBarStatusFlag = (byte)0;
-        private byte controlModeStatusFlag = (byte)0;
+        private byte controlModeStatusFlag = ControlMode.NoneImportMode;
 
         private int shapeSelectComboBoxIndexProperty = 0;
         private int eraserSelectComboBoxIndexProperty = 0;
