@@ -314,10 +314,10 @@ namespace TB3_System
 
             // The status flag must be 0 before the view-mode switch, so
             // ProductionBar_ViewModeChange treats this call as the initial placement.
-            this.productionBarStatusFlag = 0;    // 初期配置のためステータスフラグの切り替え
+            this.productionBarStatusFlag = ApplicationDefine.PRODUCTION_BAR_STATUS_FLAG_0001_ON;    // 初期配置のためステータスフラグの切り替え
 
             // 1列表示(初期表示)
-            sender.Name = "Mode01_Button";
+            sender.Name = ApplicationDefine.PRODUCTION_BAR_BUTTON_ID_0101;
             // Passing null for the event args is allowed only because the handler is expected to
             // read just sender.Name. Any use of e in ProductionBar_ViewModeChange would throw
             // here.
@@ -329,7 +329,7 @@ namespace TB3_System
             // one-column setup runs on every start.
             if (App.tbBlockManage.productionBarViewLayout.columnViewLayout)
             {
-                sender.Name = "Mode04_Button";
+                sender.Name = ApplicationDefine.PRODUCTION_BAR_BUTTON_ID_0401;
                 ProductionBar_ViewModeChange(sender, null);
             }
         }

@@ -33,7 +33,7 @@ namespace TB3_System
 
         private BitmapImage[] gridGuideIcon = null;
 
-        private byte productionBarStatusFlag = (byte)0;
+        private byte productionBarStatusFlag = ApplicationDefine.PRODUCTION_BAR_STATUS_FLAG_0001_ON;
         private byte controlModeStatusFlag = ControlMode.NoneImportMode;
 
         private int shapeSelectComboBoxIndexProperty = 0;
