@@ -676,7 +676,7 @@ namespace TB3_System
             productionBar.Button153.Visibility = Visibility.Visible;
 
             //ステータスパネル表示変更
-            this.StatusPanel_ModeChange(2);
+            this.StatusPanel_ModeChange(ApplicationDefine.STATUS_PANEL_MODE_PART);
         }
 
         /// <summary>
@@ -743,7 +743,7 @@ namespace TB3_System
             productionBar.Button151.Visibility = Visibility.Visible;
 
             //ステータスパネル表示変更
-            this.StatusPanel_ModeChange(2);
+            this.StatusPanel_ModeChange(ApplicationDefine.STATUS_PANEL_MODE_PART);
         }
         #endregion
     }
