@@ -216,9 +216,9 @@ namespace TB3_System {
                 if(App.tbBase.productionMode < 3) {
                     // Mode 1 selects message 1 and any other mode below 3 selects message 2 for
                     // the progress title.
-                    var colorTmp = App.tbBase.productionMode == 1 ? 1 : 2;
+                    var modeNameIndex = App.tbBase.productionMode == 1 ? 1 : 2;
                     ProcessWindowVisible(true, false,
-                        tbLocalize.StatusAndControlMessageSearch("C", colorTmp), tbLocalize.StatusAndControlMessageSearch("S", 0));
+                        tbLocalize.StatusAndControlMessageSearch("C", modeNameIndex), tbLocalize.StatusAndControlMessageSearch("S", 0));
                     // Expansion runs in two passes: pass 1 unpacks into the work folder so the
                     // user can pick a background JPEG from it, and pass 2 uses that chosen file.
                     if(!tbDecode.TbContentsDataExpand(1,
@@ -266,7 +266,7 @@ namespace TB3_System {
                         return false;
                     }
                     ProcessWindowVisible(true, false,
-                        tbLocalize.StatusAndControlMessageSearch("C", colorTmp), tbLocalize.StatusAndControlMessageSearch("S", 1));
+                        tbLocalize.StatusAndControlMessageSearch("C", modeNameIndex), tbLocalize.StatusAndControlMessageSearch("S", 1));
                     //テンポラリフォルダから、背景とアプリのディレクトリにファイルを戻す
                     if(!tbDecode.TbContentsDataExpand(2,
                         false,
@@ -422,10 +422,10 @@ namespace TB3_System {
                     KeyCaptureStart();
                     return false;
                 }
-                var wrkColor = App.tbBase.productionMode == 1 ? 1 : 2;
+                var blockModeNameIndex = App.tbBase.productionMode == 1 ? 1 : 2;
 
                 ProcessWindowVisible(true, false,
-                    tbLocalize.StatusAndControlMessageSearch("C", wrkColor), tbLocalize.StatusAndControlMessageSearch("S", 1));
+                    tbLocalize.StatusAndControlMessageSearch("C", blockModeNameIndex), tbLocalize.StatusAndControlMessageSearch("S", 1));
 
                 var itemMain = selectedItem.BlockCollection[selectedItem.BlockIndex];
                 try {
