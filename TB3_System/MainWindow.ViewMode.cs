@@ -368,10 +368,10 @@ namespace TB3_System {
 				// The layout is read into a local, changed, and assigned back. If the property
 				// holds a struct, setting the field through the property would not compile, so
 				// this write-back is the step that stores the new layout.
-				TB_BlockManage.productionBarViewLayoutStruct t_structureObject =
+				TB_BlockManage.productionBarViewLayoutStruct viewLayout =
 					App.tbBlockManage.productionBarViewLayout;
-				t_structureObject.columnViewLayout = false;
-				App.tbBlockManage.productionBarViewLayout = t_structureObject;
+				viewLayout.columnViewLayout = false;
+				App.tbBlockManage.productionBarViewLayout = viewLayout;
 				productionBarStatusFlag = ApplicationDefine.PRODUCTION_BAR_STATUS_FLAG_01_ON;
 				//
 				Mode01_On();
@@ -380,10 +380,10 @@ namespace TB3_System {
 				(sender as Image).Name.Equals(ApplicationDefine.PRODUCTION_BAR_BUTTON_ID_0401) &&
 				productionBarStatusFlag == ApplicationDefine.PRODUCTION_BAR_STATUS_FLAG_0001_ON
 			) {
-				TB_BlockManage.productionBarViewLayoutStruct t_structureObject =
+				TB_BlockManage.productionBarViewLayoutStruct viewLayout =
 					App.tbBlockManage.productionBarViewLayout;
-				t_structureObject.columnViewLayout = true;
-				App.tbBlockManage.productionBarViewLayout = t_structureObject;
+				viewLayout.columnViewLayout = true;
+				App.tbBlockManage.productionBarViewLayout = viewLayout;
 				productionBarStatusFlag = ApplicationDefine.PRODUCTION_BAR_STATUS_FLAG_04_ON;
 				//
 				Mode04_On();
@@ -393,10 +393,10 @@ namespace TB3_System {
 				(sender as Image).Name.Equals(ApplicationDefine.PRODUCTION_BAR_BUTTON_ID_0101) &&
 				productionBarStatusFlag == ApplicationDefine.PRODUCTION_BAR_STATUS_FLAG_0002_ON
 			) {
-				TB_BlockManage.productionBarViewLayoutStruct t_structureObject =
+				TB_BlockManage.productionBarViewLayoutStruct viewLayout =
 					App.tbBlockManage.productionBarViewLayout;
-				t_structureObject.columnViewLayout = false;
-				App.tbBlockManage.productionBarViewLayout = t_structureObject;
+				viewLayout.columnViewLayout = false;
+				App.tbBlockManage.productionBarViewLayout = viewLayout;
 				productionBarStatusFlag = ApplicationDefine.PRODUCTION_BAR_STATUS_FLAG_01_ON;
 				//
 				Mode01_On();
@@ -418,10 +418,10 @@ namespace TB3_System {
 			) {
 				// Switching directly from row to column layout does not set ProductionBar_Panel
 				// visibility. The panel is already visible in the expanded state.
-				TB_BlockManage.productionBarViewLayoutStruct t_structureObject =
+				TB_BlockManage.productionBarViewLayoutStruct viewLayout =
 					App.tbBlockManage.productionBarViewLayout;
-				t_structureObject.columnViewLayout = true;
-				App.tbBlockManage.productionBarViewLayout = t_structureObject;
+				viewLayout.columnViewLayout = true;
+				App.tbBlockManage.productionBarViewLayout = viewLayout;
 				productionBarStatusFlag = ApplicationDefine.PRODUCTION_BAR_STATUS_FLAG_04_ON;
 				//
 				Mode04_On();
@@ -430,10 +430,10 @@ namespace TB3_System {
 				(sender as Image).Name.Equals(ApplicationDefine.PRODUCTION_BAR_BUTTON_ID_0101) &&
 				productionBarStatusFlag == ApplicationDefine.PRODUCTION_BAR_STATUS_FLAG_04_ON
 			) {
-				TB_BlockManage.productionBarViewLayoutStruct t_structureObject =
+				TB_BlockManage.productionBarViewLayoutStruct viewLayout =
 					App.tbBlockManage.productionBarViewLayout;
-				t_structureObject.columnViewLayout = false;
-				App.tbBlockManage.productionBarViewLayout = t_structureObject;
+				viewLayout.columnViewLayout = false;
+				App.tbBlockManage.productionBarViewLayout = viewLayout;
 				productionBarStatusFlag = ApplicationDefine.PRODUCTION_BAR_STATUS_FLAG_01_ON;
 				//
 				Mode01_On();
