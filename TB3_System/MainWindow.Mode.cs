@@ -37,16 +37,16 @@ namespace TB3_System
             // mode the bar is in.
             controlModeStatusFlag = ControlMode.PlaySelectMode;
 
-            int x;
-            int y = 6;
+            int marginTop;
+            int marginLeft = 6;
             // Button108 sits one pixel right of the other buttons (7), and two pixels right (8) in
             // the horizontal layout.
-            int z = y + 1;
+            int marginLeftS = marginLeft + 1;
             // The bottom group is anchored to the bar's lower edge. A bar 768 high puts Separator2
             // at 573, and a bar 900 high puts it at 573 + 132 = 705. The cast drops any fractional
             // part of ActualHeight. If the bar is shorter than 768, the offset goes negative and
             // the group moves up.
-            x = 573 + ((int)productionBar.ActualHeight - 768);
+            marginTop = 573 + ((int)productionBar.ActualHeight - 768);
 
             DrawingToolVisible(true);
 
@@ -62,9 +62,9 @@ namespace TB3_System
 
                 if (App.tbBlockManage.productionBarViewLayout.horizontalViewLayout)
                 {
-                    z++;
+                    marginLeftS++;
                 }
-                productionBar.Button108.Margin = new Thickness(z, 156, 0, 0);
+                productionBar.Button108.Margin = new Thickness(marginLeftS, 156, 0, 0);
                 // Button108 is only shown when an eraser is selected (index 0 or more). With -1
                 // its visibility is left as it was, but its margin is still updated.
                 if(this.eraserSelectComboBoxIndexProperty > -1)
@@ -76,17 +76,17 @@ namespace TB3_System
                 productionBar.Separator1.Margin = new Thickness(6, 334, 0, 0);
                 productionBar.Separator1.Visibility = Visibility.Visible;
 
-                productionBar.Button150.Margin = new Thickness(y, 356, 0, 0);//全面消去
+                productionBar.Button150.Margin = new Thickness(marginLeft, 356, 0, 0);//全面消去
                 productionBar.Button150.Visibility = Visibility.Visible;
 
-                productionBar.Button105.Margin = new Thickness(y, 396, 0, 0);//記号屋さん
+                productionBar.Button105.Margin = new Thickness(marginLeft, 396, 0, 0);//記号屋さん
                 productionBar.Button105.Visibility = Visibility.Visible;
 
                 // Function flag 7 gates Button156. When it is off, the button is neither placed
                 // nor hidden here.
                 if (App.tbBase.productionModeFunctionFlagList[7] == 1)
                 {
-                    productionBar.Button156.Margin = new Thickness(y, 436, 0, 0);//キャプションエディタ
+                    productionBar.Button156.Margin = new Thickness(marginLeft, 436, 0, 0);//キャプションエディタ
                     productionBar.Button156.Visibility = Visibility.Visible;
                 }
 
@@ -95,7 +95,7 @@ namespace TB3_System
                 // shown, and in that case the Visibility value is left unchanged.
                 if (App.tbBase.productionModeFunctionFlagList[2] == 1 && this.BlockImpoert)
                 {
-                    productionBar.Button151.Margin = new Thickness(y, 476, 0, 0);//ブロックインポート
+                    productionBar.Button151.Margin = new Thickness(marginLeft, 476, 0, 0);//ブロックインポート
                     productionBar.Button151.Visibility = Visibility.Visible;
                 }
                 else if (productionBar.Button151.IsVisible)
@@ -106,28 +106,28 @@ namespace TB3_System
                 productionBar.Separator2.Source = this.partsImage[14];
                 // Separator2 uses the bottom-anchored height computed above. Only its image and
                 // margin are set here; its visibility is not changed.
-                productionBar.Separator2.Margin = new Thickness(y, x, 0, 0);
+                productionBar.Separator2.Margin = new Thickness(marginLeft, marginTop, 0, 0);
             }
             else
             {
                 //状態
                 productionBar.StatusLamp.Source = this.statusLamp04[1];
 
-                int altY;
+                int marginLeftAlt;
                 if (!App.tbBlockManage.productionBarViewLayout.horizontalViewLayout)
                 {
                     // In the column layout without horizontalViewLayout, the single column of
                     // buttons moves to x 132. Button108 moves separately to x 12.
-                    y = 132;
-                    altY = 12;
+                    marginLeft = 132;
+                    marginLeftAlt = 12;
                 }
                 else
                 {
                     // In the horizontal column layout, the buttons stay at x 6 and Button108 goes
                     // to x 7.
-                    altY = y + 1;
+                    marginLeftAlt = marginLeft + 1;
                 }
-                productionBar.Button108.Margin = new Thickness(altY, 195, 0, 0);
+                productionBar.Button108.Margin = new Thickness(marginLeftAlt, 195, 0, 0);
                 if(this.eraserSelectComboBoxIndexProperty > -1)
                 {
                     productionBar.Button108.Visibility = Visibility.Visible;
@@ -137,21 +137,21 @@ namespace TB3_System
                 productionBar.Separator1.Margin = new Thickness(10, 374, 0, 0);
                 productionBar.Separator1.Visibility = Visibility.Visible;
 
-                productionBar.Button150.Margin = new Thickness(y, 396, 0, 0);//全面消去
+                productionBar.Button150.Margin = new Thickness(marginLeft, 396, 0, 0);//全面消去
                 productionBar.Button150.Visibility = Visibility.Visible;
 
-                productionBar.Button105.Margin = new Thickness(y, 436, 0, 0);//記号屋さん
+                productionBar.Button105.Margin = new Thickness(marginLeft, 436, 0, 0);//記号屋さん
                 productionBar.Button105.Visibility = Visibility.Visible;
 
                 if (App.tbBase.productionModeFunctionFlagList[7] == 1)
                 {
-                    productionBar.Button156.Margin = new Thickness(y, 476, 0, 0);//キャプションエディタ
+                    productionBar.Button156.Margin = new Thickness(marginLeft, 476, 0, 0);//キャプションエディタ
                     productionBar.Button156.Visibility = Visibility.Visible;
                 }
 
                 if (App.tbBase.productionModeFunctionFlagList[2] == 1 && this.BlockImpoert)
                 {
-                    productionBar.Button151.Margin = new Thickness(y, 516, 0, 0);//ブロックインポート
+                    productionBar.Button151.Margin = new Thickness(marginLeft, 516, 0, 0);//ブロックインポート
                     productionBar.Button151.Visibility = Visibility.Visible;
                 }
                 else if (productionBar.Button151.IsVisible)
@@ -160,22 +160,22 @@ namespace TB3_System
                 }
 
                 productionBar.Separator2.Source = this.partsImage[15];
-                productionBar.Separator2.Margin = new Thickness(10, x, 0, 0);
+                productionBar.Separator2.Margin = new Thickness(10, marginTop, 0, 0);
             }
 
             // The three bottom buttons follow the same bottom anchoring, spaced 40 apart. At a
-            // height of 768 they sit at 596, 636 and 676. They use y, so in the vertical column
-            // layout they also move to x 132.
-            x = 596 + ((int)productionBar.ActualHeight - 768);
-            productionBar.Button201.Margin = new Thickness(y, x, 0, 0);//もどる
+            // height of 768 they sit at 596, 636 and 676. They use marginLeft, so in the vertical
+            // column layout they also move to x 132.
+            marginTop = 596 + ((int)productionBar.ActualHeight - 768);
+            productionBar.Button201.Margin = new Thickness(marginLeft, marginTop, 0, 0);//もどる
             productionBar.Button201.Visibility = Visibility.Visible;
 
-            x = 636 + ((int)productionBar.ActualHeight - 768);
-            productionBar.Button202.Margin = new Thickness(y, x, 0, 0);//オプション
+            marginTop = 636 + ((int)productionBar.ActualHeight - 768);
+            productionBar.Button202.Margin = new Thickness(marginLeft, marginTop, 0, 0);//オプション
             productionBar.Button202.Visibility = Visibility.Visible;
 
-            x = 676 + ((int)productionBar.ActualHeight - 768);
-            productionBar.Button203.Margin = new Thickness(y, x, 0, 0);//保存
+            marginTop = 676 + ((int)productionBar.ActualHeight - 768);
+            productionBar.Button203.Margin = new Thickness(marginLeft, marginTop, 0, 0);//保存
             productionBar.Button203.Visibility = Visibility.Visible;
 
             //ステータスパネル表示変更
@@ -220,10 +220,10 @@ namespace TB3_System
 
             controlModeStatusFlag = ControlMode.RecordMode;
 
-            int x;
-            int y = 6;
-            int z = y + 1;
-            x = 573 + ((int)productionBar.ActualHeight - 768);
+            int marginTop;
+            int marginLeft = 6;
+            int marginLeftS = marginLeft + 1;
+            marginTop = 573 + ((int)productionBar.ActualHeight - 768);
 
             DrawingToolVisible(true);
 
@@ -238,9 +238,9 @@ namespace TB3_System
 
                 if (App.tbBlockManage.productionBarViewLayout.horizontalViewLayout)
                 {
-                    z++;
+                    marginLeftS++;
                 }
-                productionBar.Button108.Margin = new Thickness(z, 156, 0, 0);
+                productionBar.Button108.Margin = new Thickness(marginLeftS, 156, 0, 0);
                 if(this.eraserSelectComboBoxIndexProperty > -1)
                 {
                     productionBar.Button108.Visibility = Visibility.Visible;
@@ -250,25 +250,25 @@ namespace TB3_System
                 productionBar.Separator1.Margin = new Thickness(6, 334, 0, 0);
                 productionBar.Separator1.Visibility = Visibility.Visible;
 
-                productionBar.Button152.Margin = new Thickness(y, 356, 0, 0);//基本になるサウンドブロック登録
+                productionBar.Button152.Margin = new Thickness(marginLeft, 356, 0, 0);//基本になるサウンドブロック登録
                 productionBar.Button152.Visibility = Visibility.Visible;
 
-                productionBar.Button153.Margin = new Thickness(y, 396, 0, 0);//区切りサウンドブロック登録
+                productionBar.Button153.Margin = new Thickness(marginLeft, 396, 0, 0);//区切りサウンドブロック登録
                 productionBar.Button153.Visibility = Visibility.Visible;
 
                 // The recording buttons appear only when productionMode is 3 and the state is
                 // Recording. In every other case they keep their current visibility.
                 if (App.tbBase.productionMode == 3 && ProductState == ProductTypes.Recording)
                 {
-                    productionBar.Button159.Margin = new Thickness(y, 516, 0, 0);//録音再生・停止ボタン
+                    productionBar.Button159.Margin = new Thickness(marginLeft, 516, 0, 0);//録音再生・停止ボタン
                     productionBar.Button159.Visibility = Visibility.Visible;
 
-                    productionBar.Button160.Margin = new Thickness(y, 556, 0, 0);//録音ボタン
+                    productionBar.Button160.Margin = new Thickness(marginLeft, 556, 0, 0);//録音ボタン
                     productionBar.Button160.Visibility = Visibility.Visible;
                 }
 
                 productionBar.Separator2.Source = this.partsImage[14];
-                productionBar.Separator2.Margin = new Thickness(y, x, 0, 0);
+                productionBar.Separator2.Margin = new Thickness(marginLeft, marginTop, 0, 0);
 
                 // The recording time and level meter sit at fixed positions that do not depend on
                 // the bar height. Only LevelMeter_Bg's margin and LevelMeter's visibility are set
@@ -283,17 +283,17 @@ namespace TB3_System
                 //状態
                 productionBar.StatusLamp.Source = this.statusLamp04[2];
 
-                int altY;
+                int marginLeftAlt;
                 if (!App.tbBlockManage.productionBarViewLayout.horizontalViewLayout)
                 {
-                    y = 132;
-                    altY = 12;
+                    marginLeft = 132;
+                    marginLeftAlt = 12;
                 }
                 else
                 {
-                    altY = y + 1;
+                    marginLeftAlt = marginLeft + 1;
                 }
-                productionBar.Button108.Margin = new Thickness(altY, 195, 0, 0);
+                productionBar.Button108.Margin = new Thickness(marginLeftAlt, 195, 0, 0);
                 if(this.eraserSelectComboBoxIndexProperty > -1)
                 {
                     productionBar.Button108.Visibility = Visibility.Visible;
@@ -303,41 +303,41 @@ namespace TB3_System
                 productionBar.Separator1.Margin = new Thickness(10, 374, 0, 0);
                 productionBar.Separator1.Visibility = Visibility.Visible;
 
-                productionBar.Button152.Margin = new Thickness(y, 396, 0, 0);//基本になるサウンドブロック登録
+                productionBar.Button152.Margin = new Thickness(marginLeft, 396, 0, 0);//基本になるサウンドブロック登録
                 productionBar.Button152.Visibility = Visibility.Visible;
 
-                productionBar.Button153.Margin = new Thickness(y, 436, 0, 0);//区切りサウンドブロック登録
+                productionBar.Button153.Margin = new Thickness(marginLeft, 436, 0, 0);//区切りサウンドブロック登録
                 productionBar.Button153.Visibility = Visibility.Visible;
 
                 // In the column layout the two recording buttons share row 516. In the vertical
                 // case, Button159 goes to x 12 and Button160 to x 132, side by side. In the
-                // horizontal case, they go to x 6 and x 7, the same order the altY/y swap below
-                // produces.
+                // horizontal case, they go to x 6 and x 7, the same order the marginLeftAlt/marginLeft
+                // swap below produces.
                 if (App.tbBase.productionMode == 3 && ProductState == ProductTypes.Recording)
                 {
                     if (!App.tbBlockManage.productionBarViewLayout.horizontalViewLayout)
                     {
-                        productionBar.Button159.Margin = new Thickness(altY, 516, 0, 0);//録音再生・停止ボタン
+                        productionBar.Button159.Margin = new Thickness(marginLeftAlt, 516, 0, 0);//録音再生・停止ボタン
                     }
                     else
                     {
-                        productionBar.Button159.Margin = new Thickness(y, 516, 0, 0);//録音再生・停止ボタン
+                        productionBar.Button159.Margin = new Thickness(marginLeft, 516, 0, 0);//録音再生・停止ボタン
                     }
                     productionBar.Button159.Visibility = Visibility.Visible;
 
                     if (!App.tbBlockManage.productionBarViewLayout.horizontalViewLayout)
                     {
-                        productionBar.Button160.Margin = new Thickness(y, 516, 0, 0);//録音ボタン
+                        productionBar.Button160.Margin = new Thickness(marginLeft, 516, 0, 0);//録音ボタン
                     }
                     else
                     {
-                        productionBar.Button160.Margin = new Thickness(altY, 516, 0, 0);//録音ボタン
+                        productionBar.Button160.Margin = new Thickness(marginLeftAlt, 516, 0, 0);//録音ボタン
                     }
                     productionBar.Button160.Visibility = Visibility.Visible;
                 }
 
                 productionBar.Separator2.Source = this.partsImage[15];
-                productionBar.Separator2.Margin = new Thickness(10, x, 0, 0);
+                productionBar.Separator2.Margin = new Thickness(10, marginTop, 0, 0);
 
                 // In the column layout the recording time and level meter are 125 and 126 pixels
                 // further left than in the row layout.
@@ -359,9 +359,9 @@ namespace TB3_System
         {
             controlModeStatusFlag = 3;
 
-            int y = 6;
-            // z holds the bottom-anchored separator height in this method. y is the x position.
-            int z = 573 + ((int)productionBar.ActualHeight - 768);
+            int marginLeft = 6;
+            // marginTop holds the bottom-anchored separator height in this method.
+            int marginTop = 573 + ((int)productionBar.ActualHeight - 768);
 
             this.productionBar.Separator1.Visibility = Visibility.Hidden;
 
@@ -382,9 +382,9 @@ namespace TB3_System
                 productionBar.StatusLamp.Source = this.statusLamp01[3];
 
                 productionBar.Separator2.Source = this.partsImage[14];
-                // Separator2 is placed at the height computed before y can change. The column
-                // branch always uses x 10, whatever y becomes.
-                productionBar.Separator2.Margin = new Thickness(y, z, 0, 0);
+                // Separator2 is placed at the height computed before marginLeft can change. The
+                // column branch always uses x 10, whatever marginLeft becomes.
+                productionBar.Separator2.Margin = new Thickness(marginLeft, marginTop, 0, 0);
             }
             else
             {
@@ -393,35 +393,35 @@ namespace TB3_System
 
                 if (!App.tbBlockManage.productionBarViewLayout.horizontalViewLayout)
                 {
-                    y = 132;
+                    marginLeft = 132;
                 }
 
                 productionBar.Separator2.Source = this.partsImage[15];
-                productionBar.Separator2.Margin = new Thickness(10, z, 0, 0);
+                productionBar.Separator2.Margin = new Thickness(10, marginTop, 0, 0);
             }
 
-            productionBar.Button150.Margin = new Thickness(y, 116, 0, 0);//全面消去
+            productionBar.Button150.Margin = new Thickness(marginLeft, 116, 0, 0);//全面消去
             productionBar.Button150.Visibility = Visibility.Visible;
             // Function flag 0 gates Button100. When the flag is off, the 156 slot stays empty and
             // the buttons below do not move up.
             if (App.tbBase.productionModeFunctionFlagList[0] == 1)
             {
-                productionBar.Button100.Margin = new Thickness(y, 156, 0, 0);//書き込み・再生ボタン
+                productionBar.Button100.Margin = new Thickness(marginLeft, 156, 0, 0);//書き込み・再生ボタン
                 productionBar.Button100.Visibility = Visibility.Visible;
             }
-            productionBar.Button152.Margin = new Thickness(y, 196, 0, 0);//基本サウンド登録
+            productionBar.Button152.Margin = new Thickness(marginLeft, 196, 0, 0);//基本サウンド登録
             productionBar.Button152.Visibility = Visibility.Visible;
-            productionBar.Button151.Margin = new Thickness(y, 236, 0, 0);//ブロック登録
+            productionBar.Button151.Margin = new Thickness(marginLeft, 236, 0, 0);//ブロック登録
             productionBar.Button151.Visibility = Visibility.Visible;
             // Function flag 6 gates both group buttons (154 and 155) together.
             if (App.tbBase.productionModeFunctionFlagList[6] == 1)
             {
-                productionBar.Button154.Margin = new Thickness(y, 276, 0, 0);//グループ登録
+                productionBar.Button154.Margin = new Thickness(marginLeft, 276, 0, 0);//グループ登録
                 productionBar.Button154.Visibility = Visibility.Visible;
             }
             if (App.tbBase.productionModeFunctionFlagList[6] == 1)
             {
-                productionBar.Button155.Margin = new Thickness(y, 316, 0, 0);//グループ解除
+                productionBar.Button155.Margin = new Thickness(marginLeft, 316, 0, 0);//グループ解除
                 productionBar.Button155.Visibility = Visibility.Visible;
             }
 
@@ -639,9 +639,9 @@ namespace TB3_System
 
             controlModeStatusFlag = 5;
 
-            int x;
-            int y = 6;
-            x = 573 + ((int)productionBar.ActualHeight - 768);
+            int marginTop;
+            int marginLeft = 6;
+            marginTop = 573 + ((int)productionBar.ActualHeight - 768);
             this.productionBar.Separator1.Visibility = Visibility.Hidden;
 
             DrawingToolVisible(false);
@@ -652,7 +652,7 @@ namespace TB3_System
                 productionBar.StatusLamp.Source = this.statusLamp01[4];
 
                 productionBar.Separator2.Source = this.partsImage[14];
-                productionBar.Separator2.Margin = new Thickness(y, x, 0, 0);
+                productionBar.Separator2.Margin = new Thickness(marginLeft, marginTop, 0, 0);
             }
             else
             {
@@ -663,16 +663,16 @@ namespace TB3_System
                 // x 10.
                 if (!App.tbBlockManage.productionBarViewLayout.horizontalViewLayout)
                 {
-                    y = 132;
+                    marginLeft = 132;
                 }
 
                 productionBar.Separator2.Source = this.partsImage[15];
-                productionBar.Separator2.Margin = new Thickness(10, x, 0, 0);
+                productionBar.Separator2.Margin = new Thickness(10, marginTop, 0, 0);
             }
 
-            productionBar.Button152.Margin = new Thickness(y, 116, 0, 0);//ブロック再生位置
+            productionBar.Button152.Margin = new Thickness(marginLeft, 116, 0, 0);//ブロック再生位置
             productionBar.Button152.Visibility = Visibility.Visible;
-            productionBar.Button153.Margin = new Thickness(y, 156, 0, 0);//ブロック割当
+            productionBar.Button153.Margin = new Thickness(marginLeft, 156, 0, 0);//ブロック割当
             productionBar.Button153.Visibility = Visibility.Visible;
 
             //ステータスパネル表示変更
@@ -705,8 +705,8 @@ namespace TB3_System
             productionBar.Button202.Visibility   = Visibility.Hidden;//オプション
             productionBar.Button203.Visibility   = Visibility.Hidden;//保存
 
-            int y = 6;
-            int x = 573 + ((int)productionBar.ActualHeight - 768);
+            int marginLeft = 6;
+            int marginTop = 573 + ((int)productionBar.ActualHeight - 768);
 
             this.productionBar.Separator1.Visibility = Visibility.Hidden;
             // Status_Panel is hidden before StatusPanel_ModeChange(2) is called. Only mode 6 sets
@@ -721,7 +721,7 @@ namespace TB3_System
                 productionBar.StatusLamp.Source = this.statusLamp01[3];
 
                 productionBar.Separator2.Source = this.partsImage[14];
-                productionBar.Separator2.Margin = new Thickness(y, x, 0, 0);
+                productionBar.Separator2.Margin = new Thickness(marginLeft, marginTop, 0, 0);
             }
             else
             {
@@ -730,16 +730,16 @@ namespace TB3_System
 
                 if (!App.tbBlockManage.productionBarViewLayout.horizontalViewLayout)
                 {
-                    y = 132;
+                    marginLeft = 132;
                 }
 
                 productionBar.Separator2.Source = this.partsImage[15];
-                productionBar.Separator2.Margin = new Thickness(10, x, 0, 0);
+                productionBar.Separator2.Margin = new Thickness(10, marginTop, 0, 0);
             }
 
-            productionBar.Button152.Margin = new Thickness(y, 116, 0, 0);//ブロック再生位置
+            productionBar.Button152.Margin = new Thickness(marginLeft, 116, 0, 0);//ブロック再生位置
             productionBar.Button152.Visibility = Visibility.Visible;
-            productionBar.Button151.Margin = new Thickness(y, 156, 0, 0);//選択ブロック再生
+            productionBar.Button151.Margin = new Thickness(marginLeft, 156, 0, 0);//選択ブロック再生
             productionBar.Button151.Visibility = Visibility.Visible;
 
             //ステータスパネル表示変更
