@@ -711,8 +711,6 @@ namespace TB3_System
                 {
                     if (mode == true)
                     {
-                        //6-5-3.   UI（表示）の制御4
-
                         ProgressBarUpdateTimerStop();
                     }
                     // The flag is set back to false before Close, which reverses the true set when
@@ -742,8 +740,6 @@ namespace TB3_System
         /// </summary>
         private void ProgressBarUpdateTimerStop()
         {
-            //6-5-3.   UI（表示）の制御4
-
             processWindow.ProgressBarTB.Value = (double)tbDecode.blockDataConvertTotalCount;
             processWindow.PercentText.Text = "100%";
 
