@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Windows.Input;
 using System.Windows.Threading;
-using TB3_System.ViewModels;
 
 namespace TB3_System
 {

@@ -63,7 +63,3 @@ namespace TB3_System
         ON_FUNCTION = 1,
     }
 }
-
-namespace TB3_System.Controls
-{
-}

@@ -1,5 +1,4 @@
 using System.Windows;
-using System.Windows.Controls;
 using TB3_System.ViewModels;
 
 namespace TB3_System

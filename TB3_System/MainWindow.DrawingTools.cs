@@ -4,20 +4,9 @@ using System.Threading.Tasks;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using System.Windows.Shapes;
-using System.Windows.Ink;
-using System.Windows.Interop;
-
-using System.Runtime.Serialization.Json;
-
-using Microsoft.Win32;
-
-using TB3_System;
 using TB3_System.Models;
-using TB3_System.Controls;
 using TB3_System.ViewModels;
 
 using TB3_Class;

@@ -1,24 +1,8 @@
 using System;
-using System.IO;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Resources;
 using System.Windows.Input;
 using System.Windows.Threading;
-using System.Timers;
-
-using System.Windows.Shapes;
-using System.Windows.Ink;
-
-
-using System.Windows.Controls.Primitives;
-
-using System.Windows.Automation.Peers;
-using System.Windows.Automation.Provider;
-
-using System.Drawing;
-using System.Drawing.Imaging;
 
 using TB3_Class;
 

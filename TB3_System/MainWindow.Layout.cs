@@ -1,21 +1,5 @@
-using System;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Threading;
-using System.Windows.Ink;
-using Brushes = System.Windows.Media.Brushes;
-using Image = System.Windows.Controls.Image;
 using Point = System.Windows.Point;
-using Rectangle = System.Windows.Shapes.Rectangle;
-using Line = System.Windows.Shapes.Line;
-using Color = System.Windows.Media.Color;
-using MessageBox = System.Windows.MessageBox;
-using NAudio;
-using NAudio.Wave;
-using NAudio.CoreAudioApi;
-using TB3_Decode;
 
 namespace TB3_System
 {

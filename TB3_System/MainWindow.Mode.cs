@@ -1,7 +1,4 @@
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Diagnostics;
-using System.Windows.Shell;
 
 namespace TB3_System
 {

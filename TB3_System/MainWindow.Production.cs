@@ -3,9 +3,6 @@ using System.IO;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
-using System.Windows.Controls;
-using System.Windows.Ink;
-using Microsoft.Win32;
 using System.Windows.Threading;
 
 namespace TB3_System

@@ -1,16 +1,9 @@
-using Microsoft.Win32;
 using System;
 using System.Diagnostics;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using System.Windows.Ink;
 using System.Windows.Threading;
 using TB3_Class;
-using TB3_Image;
-using System.Drawing.Imaging;
-using DrawingPoint = System.Drawing.Point;
 
 namespace TB3_System
 {

@@ -1,9 +1,5 @@
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Threading;
-
-using System.Threading;         //スレッド
 
 using System.ComponentModel;    //CancelEventArgs
 

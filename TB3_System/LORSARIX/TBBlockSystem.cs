@@ -1,13 +1,10 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
 
 using System.Collections.ObjectModel;
-
-using TB3_Class;
 // The drawing replay (TeachBoardDrawReproducer_DWB) takes the TeachBoard library's PenMoveData.
 using PenMoveData = TeachBoard.Data.PenMoveData;
 

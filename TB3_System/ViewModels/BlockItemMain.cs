@@ -7,8 +7,6 @@ namespace TB3_System.ViewModels
     using System.Windows;
     using System.Windows.Media;
     using System.Windows.Media.Imaging;
-
-    using TB3_Class;
     using TeachBoard.Common.Drawing;
     using TeachBoard.Decode;
     using TeachBoardEditor.ViewModel;

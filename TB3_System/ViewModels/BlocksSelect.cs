@@ -4,9 +4,7 @@ namespace TB3_System.ViewModels
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.IO;
-    using System.Threading;
     using System.Threading.Tasks;
-    using System.Windows;
     using System.Windows.Data;
 
     using LORSARIX;
