@@ -1,5 +1,4 @@
 using System.Windows;
-using System.Windows.Controls;
 using TB3_System.ViewModels;
 
 namespace TB3_System
@@ -9,7 +8,7 @@ namespace TB3_System
   /// </summary>
   public partial class BlocksWindow : Window
   {
-    private dynamic vm { get { return (dynamic)this.DataContext; } }
+    private dynamic vm { get { return this.DataContext; } }
     public string BlockPath { get; set; }
 
     public BlocksWindow(string blkpath)

@@ -1,16 +1,9 @@
-using Microsoft.Win32;
 using System;
 using System.Diagnostics;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using System.Windows.Ink;
 using System.Windows.Threading;
 using TB3_Class;
-using TB3_Image;
-using System.Drawing.Imaging;
-using DrawingPoint = System.Drawing.Point;
 
 namespace TB3_System
 {
@@ -33,8 +26,8 @@ namespace TB3_System
 
         private BitmapImage[] gridGuideIcon = null;
 
-        private byte productionBarStatusFlag = (byte)0;
-        private byte controlModeStatusFlag = (byte)0;
+        private byte productionBarStatusFlag = ApplicationDefine.PRODUCTION_BAR_STATUS_FLAG_0001_ON;
+        private byte controlModeStatusFlag = ControlMode.NoneImportMode;
 
         private int shapeSelectComboBoxIndexProperty = 0;
         private int eraserSelectComboBoxIndexProperty = 0;

@@ -7,8 +7,6 @@ namespace TB3_System.ViewModels
     using System.Windows;
     using System.Windows.Media;
     using System.Windows.Media.Imaging;
-
-    using TB3_Class;
     using TeachBoard.Common.Drawing;
     using TeachBoard.Decode;
     using TeachBoardEditor.ViewModel;
@@ -110,8 +108,7 @@ namespace TB3_System.ViewModels
             img.Freeze();
             this.BackImage = img;
 
-            Size resolution;
-            this.BlockResolution = resolution = new Size(this.BackImage.PixelWidth, this.BackImage.PixelHeight);
+            this.BlockResolution = new Size(this.BackImage.PixelWidth, this.BackImage.PixelHeight);
 
             this.DrawImage = ReadDrawImage(tboreader);
         }

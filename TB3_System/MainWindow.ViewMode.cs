@@ -1,4 +1,3 @@
-using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -28,7 +27,7 @@ namespace TB3_System {
 			productionBar.Button152.Visibility = Visibility.Hidden;
 			productionBar.Button153.Visibility = Visibility.Hidden;
 			//
-			controlModeStatusFlag = 7;/*0007*/
+			controlModeStatusFlag = ControlMode.PresentationMode;/*0007*/
 			int marginLeft = 6;
 			int marginLeftP = 6;
 			int marginLeftS = marginLeft + 1;
@@ -368,10 +367,10 @@ namespace TB3_System {
 				// The layout is read into a local, changed, and assigned back. If the property
 				// holds a struct, setting the field through the property would not compile, so
 				// this write-back is the step that stores the new layout.
-				TB_BlockManage.productionBarViewLayoutStruct t_structureObject =
+				TB_BlockManage.productionBarViewLayoutStruct viewLayout =
 					App.tbBlockManage.productionBarViewLayout;
-				t_structureObject.columnViewLayout = false;
-				App.tbBlockManage.productionBarViewLayout = t_structureObject;
+				viewLayout.columnViewLayout = false;
+				App.tbBlockManage.productionBarViewLayout = viewLayout;
 				productionBarStatusFlag = ApplicationDefine.PRODUCTION_BAR_STATUS_FLAG_01_ON;
 				//
 				Mode01_On();
@@ -380,10 +379,10 @@ namespace TB3_System {
 				(sender as Image).Name.Equals(ApplicationDefine.PRODUCTION_BAR_BUTTON_ID_0401) &&
 				productionBarStatusFlag == ApplicationDefine.PRODUCTION_BAR_STATUS_FLAG_0001_ON
 			) {
-				TB_BlockManage.productionBarViewLayoutStruct t_structureObject =
+				TB_BlockManage.productionBarViewLayoutStruct viewLayout =
 					App.tbBlockManage.productionBarViewLayout;
-				t_structureObject.columnViewLayout = true;
-				App.tbBlockManage.productionBarViewLayout = t_structureObject;
+				viewLayout.columnViewLayout = true;
+				App.tbBlockManage.productionBarViewLayout = viewLayout;
 				productionBarStatusFlag = ApplicationDefine.PRODUCTION_BAR_STATUS_FLAG_04_ON;
 				//
 				Mode04_On();
@@ -393,10 +392,10 @@ namespace TB3_System {
 				(sender as Image).Name.Equals(ApplicationDefine.PRODUCTION_BAR_BUTTON_ID_0101) &&
 				productionBarStatusFlag == ApplicationDefine.PRODUCTION_BAR_STATUS_FLAG_0002_ON
 			) {
-				TB_BlockManage.productionBarViewLayoutStruct t_structureObject =
+				TB_BlockManage.productionBarViewLayoutStruct viewLayout =
 					App.tbBlockManage.productionBarViewLayout;
-				t_structureObject.columnViewLayout = false;
-				App.tbBlockManage.productionBarViewLayout = t_structureObject;
+				viewLayout.columnViewLayout = false;
+				App.tbBlockManage.productionBarViewLayout = viewLayout;
 				productionBarStatusFlag = ApplicationDefine.PRODUCTION_BAR_STATUS_FLAG_01_ON;
 				//
 				Mode01_On();
@@ -418,10 +417,10 @@ namespace TB3_System {
 			) {
 				// Switching directly from row to column layout does not set ProductionBar_Panel
 				// visibility. The panel is already visible in the expanded state.
-				TB_BlockManage.productionBarViewLayoutStruct t_structureObject =
+				TB_BlockManage.productionBarViewLayoutStruct viewLayout =
 					App.tbBlockManage.productionBarViewLayout;
-				t_structureObject.columnViewLayout = true;
-				App.tbBlockManage.productionBarViewLayout = t_structureObject;
+				viewLayout.columnViewLayout = true;
+				App.tbBlockManage.productionBarViewLayout = viewLayout;
 				productionBarStatusFlag = ApplicationDefine.PRODUCTION_BAR_STATUS_FLAG_04_ON;
 				//
 				Mode04_On();
@@ -430,10 +429,10 @@ namespace TB3_System {
 				(sender as Image).Name.Equals(ApplicationDefine.PRODUCTION_BAR_BUTTON_ID_0101) &&
 				productionBarStatusFlag == ApplicationDefine.PRODUCTION_BAR_STATUS_FLAG_04_ON
 			) {
-				TB_BlockManage.productionBarViewLayoutStruct t_structureObject =
+				TB_BlockManage.productionBarViewLayoutStruct viewLayout =
 					App.tbBlockManage.productionBarViewLayout;
-				t_structureObject.columnViewLayout = false;
-				App.tbBlockManage.productionBarViewLayout = t_structureObject;
+				viewLayout.columnViewLayout = false;
+				App.tbBlockManage.productionBarViewLayout = viewLayout;
 				productionBarStatusFlag = ApplicationDefine.PRODUCTION_BAR_STATUS_FLAG_01_ON;
 				//
 				Mode01_On();

@@ -1,24 +1,8 @@
 using System;
-using System.IO;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Resources;
 using System.Windows.Input;
 using System.Windows.Threading;
-using System.Timers;
-
-using System.Windows.Shapes;
-using System.Windows.Ink;
-
-
-using System.Windows.Controls.Primitives;
-
-using System.Windows.Automation.Peers;
-using System.Windows.Automation.Provider;
-
-using System.Drawing;
-using System.Drawing.Imaging;
 
 using TB3_Class;
 
@@ -34,9 +18,9 @@ namespace TB3_System
         /// <param name="point">座標情報</param>
         public void InputDeviceRightButtonUp(System.Windows.Point point)
         {
-            int shapeType = (int)DrawingShapeTable[productionBar.ShapeListBox01.SelectedIndex];
-            int penSize = (int)DrawingSizeTable[productionBar.PenSizeListBox.SelectedIndex];
-            int penColorType = (int)DrawingColorTable[productionBar.PenColorListBox.SelectedIndex];
+            int shapeType = DrawingShapeTable[productionBar.ShapeListBox01.SelectedIndex];
+            int penSize = DrawingSizeTable[productionBar.PenSizeListBox.SelectedIndex];
+            int penColorType = DrawingColorTable[productionBar.PenColorListBox.SelectedIndex];
 
             // With shapeType 6, a right-button release after exactly one drag or click starts the
             // shape at this point and records it.
@@ -98,7 +82,7 @@ namespace TB3_System
         /// </summary>
         private void ReturnfromEraser()
         {
-            int shapeType = (int)DrawingShapeTable[productionBar.ShapeListBox01.SelectedIndex];
+            int shapeType = DrawingShapeTable[productionBar.ShapeListBox01.SelectedIndex];
 
             if (shapeType >= 8 && shapeType <= 10)
             {
@@ -276,10 +260,10 @@ namespace TB3_System
             }
             else if (App.tbBlockManage.captureMode > 0)
             {
-                int shapeType = (int)DrawingShapeTable[productionBar.ShapeListBox01.SelectedIndex];
-                int penSize = (int)DrawingSizeTable[productionBar.PenSizeListBox.SelectedIndex];
-                int penColorType = (int)DrawingColorTable[productionBar.PenColorListBox.SelectedIndex];
-                int gridGuideType = (int)DrawingGuideTable[productionBar.GuideGridListBox.SelectedIndex];
+                int shapeType = DrawingShapeTable[productionBar.ShapeListBox01.SelectedIndex];
+                int penSize = DrawingSizeTable[productionBar.PenSizeListBox.SelectedIndex];
+                int penColorType = DrawingColorTable[productionBar.PenColorListBox.SelectedIndex];
+                int gridGuideType = DrawingGuideTable[productionBar.GuideGridListBox.SelectedIndex];
 
                 // While the left button is held, tool keys are ignored so the tool cannot change
                 // in the middle of a stroke.
@@ -631,9 +615,9 @@ namespace TB3_System
             // The checkbox state is stored first because the cursor builder below reads it.
             App.tbBlockManage.productionBarCursorViewVisibleStatus = (bool)((CheckBox)sender).IsChecked;
 
-            int shapeType = (int)DrawingShapeTable[productionBar.ShapeListBox01.SelectedIndex];
-            int penSize = (int)DrawingSizeTable[productionBar.PenSizeListBox.SelectedIndex];
-            int penColorType = (int)DrawingColorTable[productionBar.PenColorListBox.SelectedIndex];
+            int shapeType = DrawingShapeTable[productionBar.ShapeListBox01.SelectedIndex];
+            int penSize = DrawingSizeTable[productionBar.PenSizeListBox.SelectedIndex];
+            int penColorType = DrawingColorTable[productionBar.PenColorListBox.SelectedIndex];
 
             if (App.tbBlockManage.productionBarCursorViewVisibleStatus)
             {
@@ -711,8 +695,6 @@ namespace TB3_System
                 {
                     if (mode == true)
                     {
-                        //6-5-3.   UI（表示）の制御4
-
                         ProgressBarUpdateTimerStop();
                     }
                     // The flag is set back to false before Close, which reverses the true set when
@@ -742,8 +724,6 @@ namespace TB3_System
         /// </summary>
         private void ProgressBarUpdateTimerStop()
         {
-            //6-5-3.   UI（表示）の制御4
-
             processWindow.ProgressBarTB.Value = (double)tbDecode.blockDataConvertTotalCount;
             processWindow.PercentText.Text = "100%";
 
@@ -858,7 +838,7 @@ namespace TB3_System
         private void CursorSwitching_Click(object sender, RoutedEventArgs e)
         {
 
-            int shapeType = (int)DrawingShapeTable[productionBar.ShapeListBox01.SelectedIndex];
+            int shapeType = DrawingShapeTable[productionBar.ShapeListBox01.SelectedIndex];
             
             // This menu toggle works like the right-button handler. From shapeType 8 to 10 it
             // restores the saved index, or goes to index 10 and raises the selection handler by
